@@ -246,7 +246,7 @@ public class ControllerPvP : MonoBehaviour
     {
         UIUtility.HidePanel("PvpFightPanel");
         UIUtility.HidePanel("PveFightBottomPanel");
-        UIUtility.ShowPanel("CJYX2_PvpFightPanel");
+        UIUtility.HidePanel("CJYX2_PvpFightPanel");
 
         Instance = null;
     }

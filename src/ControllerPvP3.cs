@@ -1,11 +1,9 @@
 using UnityEngine;
 using ProtoBuf;
-using Vectrosity;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Diagnostics;
 
 /// <summary>
 /// 斗剑/演武场 控制器(3人竞技, 无复活, 无公会战双向复活)

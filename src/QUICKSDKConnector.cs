@@ -7,7 +7,6 @@ using LitJson;
 using ProtoBuf;
 using ProtoBuf.Meta;
 
-using Hotfire;
 
 using quicksdk;
 

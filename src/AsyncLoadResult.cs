@@ -1,0 +1,9 @@
+public class AsyncLoadResult
+{
+    public bool cancelled { get; private set; }
+
+    public void CancelLoading()
+    {
+        cancelled = true;
+    }
+}

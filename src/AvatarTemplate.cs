@@ -1,0 +1,4 @@
+public class AvatarTemplate
+{
+    public string avatarPath;
+}

@@ -1,0 +1,5 @@
+public enum GameSpeedLayer
+{
+    System,
+    Pause,
+}

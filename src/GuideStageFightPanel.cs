@@ -1,0 +1,7 @@
+public static class GuideStageFightPanel
+{
+    public static void Show()
+    {
+        UIUtility.ShowPanel("GuideStageFightPanel");
+    }
+}

@@ -1,0 +1,6 @@
+public class LevelClubStage : LevelBase
+{
+    public static LevelClubStage current;
+
+    public float bossCurHp;
+}

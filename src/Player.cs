@@ -1,0 +1,6 @@
+public class Player
+{
+    public static Player mainPlayer;
+
+    public int level = 1;
+}
