@@ -51,12 +51,11 @@ public class FightMgr
         units.Remove(pid);
     }
 
+    // Registers a hero of the player's side with the fight; the caller keeps listSelfWarriorTeam itself
+    // (a placeholder per hero, filled when it loads), as the PvP controllers do around AddUnit.
     public void AddSelfWarrior(Warrior warrior)
     {
-        if (warrior != null && !listSelfWarriorTeam.Contains(warrior))
-        {
-            listSelfWarriorTeam.Add(warrior);
-        }
+        AddUnit(warrior.pid, warrior, false);
     }
 
     // The player's side brings in its next living warrior: the switch rule of ControllerUtility first;
