@@ -1,0 +1,108 @@
+using System;
+using System.IO;
+using System.Linq;
+using LitJson;
+using UnityEngine;
+using Xunit;
+
+public class Pvp3Tests
+{
+    static JsonData Input(string name)
+    {
+        DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!File.Exists(Path.Combine(dir.FullName, "example", name)))
+            dir = dir.Parent;
+        return Host.Read(Path.Combine(dir.FullName, "example", name));
+    }
+
+    // A scene whose fight has begun: both sides stand and have their first targets.
+    static Pvp3Scene Fight(string file, bool pvp4)
+    {
+        Host.NewScene();
+        Pvp3Scene s = Pvp3Job.Setup(Input(file), pvp4);
+        Pvp3Job.RunUntilSpawned(s);
+        Engine.RunUntil(() => Pvp3Scene.TargetOf(s.selves[0]) != null, 200);
+        return s;
+    }
+
+    static object[] FinishState()
+    {
+        return LuaSystem.Instance().calls.Single(c => c.name == "SetPvPFinishState").args;
+    }
+
+    [Fact]
+    public void Pvp3_fights_to_a_win_and_reports_it()
+    {
+        Pvp3Scene s = Fight("pvp3.json", false);
+        Engine.RunUntil(() => !s.controller.enabled, 1500);
+        Assert.True(s.enemies.All(w => w.isDead));
+        Assert.Equal(new object[] { true, new[] { 101, 102, 103 } }, FinishState().Take(2));
+        Assert.False((bool)FinishState()[5]);
+        Assert.True(s.level.hasResult && s.level.isWinner && s.level.ended);
+    }
+
+    [Fact]
+    public void Pvp4_runs_out_of_time_as_a_loss()
+    {
+        Pvp3Scene s = Fight("pvp3-timeout.json", true);
+        Engine.RunUntil(() => !s.controller.enabled, 1500);
+        Assert.False((bool)FinishState()[0]);
+        Assert.True((bool)FinishState()[5]);
+        Assert.True(s.level.ended && !s.level.isWinner && s.level.paused);
+    }
+
+    // Every fighter takes the first living foe in slot order and the team mirrored from it.
+    [Fact]
+    public void Pvp3_targets_the_first_living_foe_and_mirrors_its_team()
+    {
+        Pvp3Scene s = Fight("pvp3.json", false);
+        Assert.All(s.selves, w => Assert.Same(s.enemies[0], Pvp3Scene.TargetOf(w)));
+        Assert.All(s.enemies, w => Assert.Same(s.selves[0], Pvp3Scene.TargetOf(w)));
+        Assert.All(s.selves, w => Assert.Equal(11, w.team));
+        Assert.All(s.enemies, w => Assert.Equal(21, w.team));
+        s.enemies[0].hp = 0f;
+        s.selves[0].hp = 0f;
+        Engine.Step();
+        Assert.All(s.selves.Skip(1), w => Assert.Same(s.enemies[1], Pvp3Scene.TargetOf(w)));
+        Assert.All(s.enemies.Skip(1), w => Assert.Same(s.selves[1], Pvp3Scene.TargetOf(w)));
+    }
+
+    // The nearest foe within 150 (teammates are not foes), kept while it lives even when another comes nearer.
+    [Fact]
+    public void Pvp4_targets_the_nearest_foe_within_150_and_keeps_it()
+    {
+        Pvp3Scene s = Fight("pvp3.json", true);
+        Assert.Same(s.enemies[2], Pvp3Scene.TargetOf(s.selves[0]));
+        Assert.Same(s.enemies[1], Pvp3Scene.TargetOf(s.selves[1]));
+        Assert.Same(s.enemies[0], Pvp3Scene.TargetOf(s.selves[2]));
+        Assert.Same(s.selves[0], Pvp3Scene.TargetOf(s.enemies[2]));
+        Warrior self = s.selves[0];
+        s.enemies[1].transform.position = self.transform.position + Vector3.right;
+        s.enemies[0].transform.position = self.transform.position + new Vector3(160f, 0f, 0f);
+        Engine.Step();
+        Assert.Same(s.enemies[2], Pvp3Scene.TargetOf(self));
+        s.enemies[2].hp = 0f;
+        Engine.Step();
+        Assert.Same(s.enemies[1], Pvp3Scene.TargetOf(self));
+        s.enemies[1].hp = 0f;
+        Engine.Step();
+        Assert.Null(Pvp3Scene.TargetOf(self));
+    }
+
+    // Control passes to the next living fighter; ControllerPvP3 looks at slots 1 and 2 only.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void Control_passes_to_the_next_living_fighter(bool pvp4)
+    {
+        Pvp3Scene s = Fight("pvp3-four.json", pvp4);
+        Assert.Same(s.selves[0], FightMgr.Instance.activeWarrior);
+        s.selves[1].hp = 0f;
+        s.selves[0].hp = 0f;
+        Engine.Step();
+        Assert.Same(s.selves[2], FightMgr.Instance.activeWarrior);
+        s.selves[2].hp = 0f;
+        Engine.Step();
+        Assert.Same(s.selves[pvp4 ? 3 : 2], FightMgr.Instance.activeWarrior);
+    }
+}
