@@ -28,6 +28,7 @@ public static class Host
         KofJoystickEvent.isForceHide = false;
         GrayEffect.isEnabled = false;
         Player.mainPlayer = null;
+        ControllerPvP2.enableAIControl = false;
     }
 
     // The job's input file; a path that does not exist is also looked up in example/.
