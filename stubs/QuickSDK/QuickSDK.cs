@@ -19,6 +19,8 @@ namespace quicksdk
         public Dictionary<string, string> configValues = new Dictionary<string, string>();
         // The role last reported by updateRole/enterGame.
         public GameRoleInfo role { get; private set; }
+        // The order last handed to pay.
+        public OrderInfo order { get; private set; }
         UserInfo loggedIn;
         QuickSDKListener listener;
 
@@ -57,6 +59,7 @@ namespace quicksdk
 
         public void pay(OrderInfo orderInfo, GameRoleInfo gameRoleInfo)
         {
+            order = orderInfo;
             Log("pay " + orderInfo.goodsName + " " + orderInfo.amount + " role " + (gameRoleInfo == null ? "none" : gameRoleInfo.gameRoleID));
             PayResult result = new PayResult { orderId = string.Empty, cpOrderId = orderInfo.cpOrderID, extraParam = orderInfo.extrasParams };
             if (payAnswersPaid)
