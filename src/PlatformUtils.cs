@@ -55,7 +55,7 @@ public static class PlatformUtils
 		                     WWW.EscapeURL(serverToken),
 		                     WWW.EscapeURL(GetOldAccountInfo("oldaccount")),
 		                     WWW.EscapeURL(GetOldAccountInfo("oldsid")),
-		                     GetOldAccountInfo("oldrolename"));
+		                     WWW.EscapeURL(GetOldAccountInfo("oldrolename")));
     }
 
 	//老帐号信息
