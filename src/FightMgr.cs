@@ -115,11 +115,13 @@ public class FightMgr
         Vector3 pos = prev.transform.position;
         Quaternion rot = prev.transform.rotation;
         prev.isControlled = false;
+        prev.gameObject.SendMessage("OnStopAI", SendMessageOptions.DontRequireReceiver);
         prev.MoveFarAway();
         ControllerUtility.SetWarriorSwitchCD(prev.warriorCard);
 
         next.RestoreFormFarAway(pos, rot);
         next.isControlled = true;
+        next.gameObject.SendMessage("OnResumeAI", SendMessageOptions.DontRequireReceiver);
         activeWarrior = next;
         KofJoystickEvent.OnWarriorLoaded(next);
         Debug.Log("FightMgr: switched " + prev.name + " -> " + next.name);

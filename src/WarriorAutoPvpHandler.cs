@@ -22,4 +22,15 @@ public class WarriorAutoPvpHandler : MonoBehaviour
             controller.SetDestPoint(transform.position, false);
         wasPaused = pause;
     }
+
+    // The switch messages: a fighter sent to the bench stops, one brought in fights again.
+    void OnStopAI()
+    {
+        pause = true;
+    }
+
+    void OnResumeAI()
+    {
+        pause = false;
+    }
 }
