@@ -1,0 +1,136 @@
+using System;
+using System.Linq;
+using LitJson;
+using UnityEngine;
+
+public class SwitchingScene
+{
+    public LevelBase level;
+    public WarriorCard[] cards;
+    public Warrior[] warriors;
+}
+
+// ControllerUtility's switching and level-carry rules on warriors loaded from the file's cards.
+public static class SwitchingJob
+{
+    // The cards' carried hp (fraction) and rage come from the file; the fight is held (FightMgr.pause).
+    public static SwitchingScene Setup(JsonData input)
+    {
+        Host.MainCamera(new Vector3(0, 10, -12));
+        var ui = new GameObject("UI Camera");
+        ui.layer = LayerMask.NameToLayer("UI");
+        ui.AddComponent<Camera>().orthographic = true;
+        new GameObject("HudPanelRoot").AddComponent<HudPanelRoot>().gameObject.layer = ui.layer;
+        var s = new SwitchingScene { level = new LevelBase() };
+        LevelLoader.Instance.CurLevel = s.level;
+        JsonData fighters = input["fighters"];
+        s.cards = new WarriorCard[fighters.Count];
+        s.warriors = new Warrior[fighters.Count];
+        for (int i = 0; i < fighters.Count; i++)
+        {
+            int n = i;
+            WarriorCard card = s.cards[i] = Host.Read<WarriorCard>(fighters[i]["card"]);
+            GameUnitCombatData data = s.level.GetWarriorCombatData(card);
+            data.hp = data.maxHp * Host.F(fighters[i]["hp"]);
+            data.ragePoint = (int)fighters[i]["rage"];
+            WarriorLoader.LoadWarriorAsync(card, new Vector3(2 * i, 0, 0), Quaternion.identity, w =>
+            {
+                w.BindCombatData(s.level.GetWarriorCombatData(card));
+                w.team = 0;
+                s.warriors[n] = w;
+            });
+        }
+        FightMgr.pause = true;
+        Engine.RunUntil(() => s.warriors.All(w => w != null && w.hudTarget.hudPanel != null), 30);
+        foreach (Warrior w in s.warriors)
+        {
+            w.hudTarget.hudPanel.name = "hud of " + w.name;
+        }
+        return s;
+    }
+
+    public static void Run(string file)
+    {
+        Host.NewScene();
+        JsonData input = Host.Read(file);
+        SwitchingScene s = Setup(input);
+        WarriorCard[] cards = s.cards;
+        Warrior[] w = s.warriors;
+        Func<int, GameUnitCombatData> data = i => s.level.GetWarriorCombatData(cards[i]);
+        Host.Print("loaded:");
+        for (int i = 0; i < w.Length; i++)
+        {
+            WarriorFinalProperty p = cards[i].finalProperty;
+            Host.Print($"  {i} {w[i].name}: hp {w[i].hp:0}/{w[i].maxHp:0}, rage {data(i).ragePoint}; card: cooldown {p.cooldown}, hpRechange {p.hpRechange}, ragePoint {p.ragePoint}");
+        }
+        Warrior liu = w[2];
+        Action<string, bool, WarriorCard[]> tryAuto = (what, on, list) =>
+        {
+            string picked = "nothing";
+            bool r = ControllerUtility.TryAutoSwitch(on, liu, list, c => { picked = c.name; return true; });
+            Host.Print($"  {what}: {r}, picked {picked}");
+        };
+        Host.Print($"TryAutoSwitch, active {liu.name} (index 2):");
+        ControllerUtility.SetWarriorSwitchCD(cards[3]);
+        Host.Print($"  ({cards[3].name} switched out just now: switch cooldown {ControllerUtility.GetWarriorSwitchCD(cards[3]):0.0}s)");
+        tryAuto($"{liu.name} at {liu.hp / liu.maxHp * 100:0}% hp", true, cards);
+        float keep = data(0).hp;
+        data(0).hp = 0;
+        tryAuto($"{cards[0].name} with no hp left", true, cards);
+        data(0).hp = keep;
+        liu.hp = liu.maxHp * 0.3f;
+        tryAuto($"{liu.name} at 30% hp", true, cards);
+        liu.hp = liu.maxHp * 0.1f;
+        tryAuto("switching off", false, cards);
+        tryAuto($"{liu.name}'s card not in the list", true, cards.Where(c => c != liu.warriorCard).ToArray());
+        liu.spellFilter.ultimateSpell.Cast(null);
+        tryAuto($"{liu.name} in ultimate speed ({liu.inUltimateSpeed})", true, cards);
+
+        Host.Print("switch cooldown (10 - 0.004 x cooldown, less the time since SetWarriorSwitchCD):");
+        foreach (WarriorCard c in cards)
+        {
+            ControllerUtility.SetWarriorSwitchCD(c);
+        }
+        foreach (float secs in new[] { 0f, 3f, 7f })
+        {
+            Engine.Run((int)Math.Round(secs / Engine.frameTime));
+            Host.Print($"  after {Time.time - data(0).lastAttend,4:0.0}s: " + string.Join(", ", cards.Select(c => $"{c.name} {ControllerUtility.GetWarriorSwitchCD(c):0.0}")));
+        }
+
+        float before = w[0].hp;
+        ControllerUtility.ResumeWarriorHpOnSwitch(w[0]);
+        Host.Print($"ResumeWarriorHpOnSwitch {w[0].name}: {before:0} -> {w[0].hp:0}");
+
+        liu.hp = 0;
+        Host.Print($"{liu.name} falls (hp 0, dead {liu.isDead})");
+        float k = Host.F(input["resumeCoefficient"]);
+        Carry($"ResumeWarriorHpOnEnterNextLevel(coefficient {k}):", s, true, i => $"hp {w[i].hp:0}/{w[i].maxHp:0}", () => ControllerUtility.ResumeWarriorHpOnEnterNextLevel(w, cards, k));
+        Carry("AddRagePointOnEnterNextLevel:", s, false, i => $"rage {data(i).ragePoint}", () => ControllerUtility.AddRagePointOnEnterNextLevel(w, cards));
+
+        Host.Print($"UpdateTargetMarking, active {w[0].name}:");
+        GameUnit marked = null;
+        foreach (Warrior target in new[] { w[1], w[3] })
+        {
+            w[0].GetWarriorController().target = target;
+            marked = ControllerUtility.UpdateTargetMarking(w[0], marked);
+            Host.Print($"  target {target.name}: returns {marked.name}; " + string.Join(", ", w.Select(x => x.name + " " + (x.GetComponent<PPEffectTarget>()?.effectType.ToString() ?? "-"))));
+        }
+    }
+
+    // Runs a carry-over call and prints each fighter before and after, its floating texts (and heal effects).
+    static void Carry(string title, SwitchingScene s, bool heal, Func<int, string> state, Action call)
+    {
+        Host.Print(title);
+        string[] before = Enumerable.Range(0, s.warriors.Length).Select(state).ToArray();
+        int texts = HudFloatingText.Instance.texts.Count;
+        call();
+        Engine.Run(2);
+        for (int i = 0; i < s.warriors.Length; i++)
+        {
+            Warrior w = s.warriors[i];
+            var shown = HudFloatingText.Instance.texts.Skip(texts).Where(t => t.target == w.hudTarget.hudPanel.name).Select(t => $"\"{t.text}\"");
+            int effects = w.GetComponentsInChildren<Transform>(true).Count(t => t.name == "eff_21703701");
+            Host.Print($"  {w.name}: {before[i]} -> {state(i)}, text {string.Join(" ", shown.DefaultIfEmpty("none"))}" + (heal ? $", heal effects {effects}" : ""));
+        }
+    }
+}
