@@ -127,7 +127,8 @@ public class WarriorController : MonoBehaviour
         Vector3 delta = goal - transform.position;
         delta.y = 0f;
         float dist = delta.magnitude;
-        if (dist <= stopDistance || warrior.movementType == MovementTypes.NetNormal)
+        // The last step lands on stopDistance; the margin keeps float error from making it "still moving".
+        if (dist <= stopDistance + 0.01f || warrior.movementType == MovementTypes.NetNormal)
             return false;
         warrior.FaceTo(goal);
         float speed = property != null && property.moveSpeed > 0f ? property.moveSpeed : 5f;
