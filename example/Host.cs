@@ -31,12 +31,12 @@ public static class Host
         ControllerPvP2.enableAIControl = false;
     }
 
-    // The job's input file; a path that does not exist is also looked up in example/.
+    // The job's input file; a name alone is also found among the input files copied beside the program.
     public static JsonData Read(string file)
     {
-        if (!File.Exists(file) && File.Exists(Path.Combine("example", file)))
+        if (!File.Exists(file))
         {
-            file = Path.Combine("example", file);
+            file = Path.Combine(AppContext.BaseDirectory, Path.GetFileName(file));
         }
         return JsonMapper.ToObject(File.ReadAllText(file));
     }

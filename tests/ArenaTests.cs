@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using LitJson;
 using UnityEngine;
@@ -7,22 +6,10 @@ using Xunit;
 
 public class ArenaTests
 {
-    // The example's input file, found from the test's output folder up.
-    public static string Example(string name)
-    {
-        for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-        {
-            string file = Path.Combine(dir.FullName, "example", name);
-            if (File.Exists(file))
-                return file;
-        }
-        throw new FileNotFoundException(name);
-    }
-
     static ArenaScene Start(Action<JsonData> change = null)
     {
         Host.NewScene();
-        JsonData input = ArenaJob.Load(Example("arena.json"));
+        JsonData input = ArenaJob.Load("arena.json");
         change?.Invoke(input);
         ArenaScene s = ArenaJob.Setup(input);
         Engine.RunUntil(() => ControllerPvP.Instance != null && !FightMgr.pause && FightMgr.Instance.activeWarrior != null, 300);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using LitJson;
 using UnityEngine;
@@ -8,24 +7,16 @@ using Xunit;
 
 public class FriendbossTests
 {
-    static JsonData Input(string name)
-    {
-        string dir = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(dir, "example", name)))
-            dir = Path.GetDirectoryName(dir);
-        return Host.Read(Path.Combine(dir, "example", name));
-    }
-
     static List<WarriorCard> Cards(int count)
     {
-        return Input("friendboss.json")["cards"].Cast<JsonData>().Take(count).Select(c => Host.Read<WarriorCard>(c)).ToList();
+        return Host.Read("friendboss.json")["cards"].Cast<JsonData>().Take(count).Select(c => Host.Read<WarriorCard>(c)).ToList();
     }
 
     // Runs until the three slots have their heroes.
     static FriendbossScene Fight()
     {
         Host.NewScene();
-        FriendbossScene s = FriendbossJob.Setup(Input("friendboss.json"));
+        FriendbossScene s = FriendbossJob.Setup(Host.Read("friendboss.json"));
         Engine.Run(2);
         Assert.All(s.controller.GetSelfWarriors(), w => Assert.NotNull(w));
         return s;
@@ -35,7 +26,7 @@ public class FriendbossTests
     public void TheHeroesBeatTheBossAndTheControllerStops()
     {
         Host.NewScene();
-        FriendbossScene s = FriendbossJob.Setup(Input("friendboss.json"));
+        FriendbossScene s = FriendbossJob.Setup(Host.Read("friendboss.json"));
         Engine.RunUntil(() => !s.controller.enabled, 30 * 120);
         Assert.True(s.boss.isDead && s.controller.finished);
         Assert.Empty(s.controller.selfWarriorsInQueue);

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using LitJson;
 using UnityEngine;
@@ -22,10 +21,7 @@ public class MonstersTests
     public void JobStatsFromTemplatesAndDeadSpellAtTheActiveWarrior()
     {
         Host.NewScene();
-        string dir = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(dir, "example", "monsters.json")))
-            dir = Path.GetDirectoryName(dir);
-        var units = MonstersJob.Setup(Host.Read(Path.Combine(dir, "example", "monsters.json")));
+        var units = MonstersJob.Setup(Host.Read("monsters.json"));
         Warrior hero = FightMgr.Instance.activeWarrior;
         Assert.Equal(9000f, units["Warlord"].maxHp);
         Assert.Equal(40, units["Warlord"].weakArmorRecover);

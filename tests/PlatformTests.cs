@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using LitJson;
 using UnityEngine;
@@ -10,7 +9,7 @@ public class PlatformTests
     static PlatformJob.PlatformScene Android()
     {
         Host.NewScene();
-        var s = PlatformJob.Setup(Host.Read(Path.Combine(AppContext.BaseDirectory, "../../../../example/platform.json")));
+        var s = PlatformJob.Setup(Host.Read("platform.json"));
         Application.platform = RuntimePlatform.Android;
         return s;
     }

@@ -1,15 +1,13 @@
-using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
 public class Pvp2Tests
 {
-    static Pvp2Scene Start(bool load = true, [CallerFilePath] string here = "")
+    static Pvp2Scene Start(bool load = true)
     {
         Host.NewScene();
-        var s = Pvp2Job.Setup(Host.Read(Path.Combine(Path.GetDirectoryName(here), "..", "example", "pvp2.json")));
+        var s = Pvp2Job.Setup(Host.Read("pvp2.json"));
         if (load)
         {
             Pvp2Job.Load(s);

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using LitJson;
 using UnityEngine;
@@ -7,19 +6,11 @@ using Xunit;
 
 public class Pvp3Tests
 {
-    static JsonData Input(string name)
-    {
-        DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
-        while (!File.Exists(Path.Combine(dir.FullName, "example", name)))
-            dir = dir.Parent;
-        return Host.Read(Path.Combine(dir.FullName, "example", name));
-    }
-
     // A scene whose fight has begun: both sides stand and have their first targets.
     static Pvp3Scene Fight(string file, bool pvp4)
     {
         Host.NewScene();
-        Pvp3Scene s = Pvp3Job.Setup(Input(file), pvp4);
+        Pvp3Scene s = Pvp3Job.Setup(Host.Read(file), pvp4);
         Pvp3Job.RunUntilSpawned(s);
         Engine.RunUntil(() => Pvp3Scene.TargetOf(s.selves[0]) != null, 200);
         return s;

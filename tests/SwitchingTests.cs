@@ -8,7 +8,7 @@ public class SwitchingTests
     static SwitchingScene Start()
     {
         Host.NewScene();
-        return SwitchingJob.Setup(Host.Read(ArenaTests.Example("switching.json")));
+        return SwitchingJob.Setup(Host.Read("switching.json"));
     }
 
     static string[] Texts()
