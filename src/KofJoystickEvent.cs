@@ -8,7 +8,7 @@ public static class KofJoystickEvent
 
     public static Warrior warrior;
     public static bool visible = true;
-    // Set by PvP3/PvP4: the joystick steps aside while the warrior is busy with a spell.
+    // Set by PvP3/PvP4: the joystick's action buttons are hidden in those modes.
     public static bool isActionHide;
     public static bool isForceHide;
 
@@ -26,10 +26,6 @@ public static class KofJoystickEvent
     {
         Vector3 dir = new Vector3(Input.GetAxis("Horizontal"), 0f, Input.GetAxis("Vertical"));
         if (dir.sqrMagnitude == 0f || warrior == null || warrior.isDead || !visible || isForceHide)
-        {
-            return false;
-        }
-        if (isActionHide && warrior.isSpellProcessing)
         {
             return false;
         }
