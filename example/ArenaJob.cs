@@ -17,10 +17,7 @@ public static class ArenaJob
     public static ArenaScene Setup(JsonData input)
     {
         Host.MainCamera(new Vector3(0, 10, -12));
-        var ui = new GameObject("UI Camera");
-        ui.layer = LayerMask.NameToLayer("UI");
-        ui.AddComponent<Camera>().orthographic = true;
-        new GameObject("HudPanelRoot").AddComponent<HudPanelRoot>().gameObject.layer = ui.layer;
+        Host.UIRoot();
         new GameObject("LevelScript").AddComponent<LevelScript>().VibrateOnEnd = "vibrate_10";
         var scene = new ArenaScene { level = new LevelTournament() };
         LevelLoader.Instance.CurLevel = scene.level;

@@ -17,6 +17,7 @@ public static class FriendbossJob
     public static FriendbossScene Setup(JsonData input)
     {
         Host.MainCamera(Host.Vec(input["camera"]));
+        Host.UIRoot();
         Transform camStart = Host.Point("CameraStartPos", Host.Vec(input["cameraStart"]["position"]));
         camStart.rotation = Quaternion.Euler(Host.Vec(input["cameraStart"]["euler"]));
         LevelLoader.Instance.CurLevel = new LevelBase();

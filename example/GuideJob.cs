@@ -8,6 +8,7 @@ public static class GuideJob
     public static ControllerGuideStage Setup(JsonData input)
     {
         Host.MainCamera(Host.Vec(input["camera"]));
+        Host.UIRoot();
         LevelGuideStage.current = new LevelGuideStage();
         LevelLoader.Instance.CurLevel = LevelGuideStage.current;
         Player.mainPlayer = new Player();

@@ -64,6 +64,22 @@ public static class Host
         return go.AddComponent<Camera>();
     }
 
+    // NGUI's UI root of a 1080 high design screen (one local unit under it is one pixel of 1920x1080) with
+    // its orthographic UI camera; the HudPanelRoot on it serves the units' HUD panels.
+    public static HudPanelRoot UIRoot()
+    {
+        var uiRoot = new GameObject("UI Root");
+        uiRoot.layer = LayerMask.NameToLayer("UI");
+        uiRoot.transform.localScale = Vector3.one * (2f / 1080f);
+        var camera = new GameObject("Camera");
+        camera.layer = uiRoot.layer;
+        camera.transform.SetParent(uiRoot.transform, false);
+        Camera uiCamera = camera.AddComponent<Camera>();
+        uiCamera.orthographic = true;
+        uiCamera.orthographicSize = 1f;
+        return uiRoot.AddComponent<HudPanelRoot>();
+    }
+
     public static Transform Point(string name, Vector3 position)
     {
         var go = new GameObject(name);

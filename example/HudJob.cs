@@ -24,17 +24,8 @@ public static class HudJob
     {
         var s = new HudScene();
         s.gameCamera = Host.MainCamera(Host.Vec(input["gameCamera"]));
-        // NGUI's UIRoot for a 1080 high design screen: one local unit under it is one pixel of 1920x1080.
-        var uiRoot = new GameObject("UI Root");
-        uiRoot.layer = LayerMask.NameToLayer("UI");
-        uiRoot.transform.localScale = Vector3.one * (2f / 1080f);
-        var camera = new GameObject("Camera");
-        camera.layer = uiRoot.layer;
-        camera.transform.SetParent(uiRoot.transform, false);
-        s.uiCamera = camera.AddComponent<Camera>();
-        s.uiCamera.orthographic = true;
-        s.uiCamera.orthographicSize = 1f;
-        s.root = uiRoot.AddComponent<HudPanelRoot>();
+        s.root = Host.UIRoot();
+        s.uiCamera = s.root.GetComponentInChildren<Camera>();
         s.unit = NewUnit("Hero", Host.Vec(input["unit"]));
         s.target = s.unit.GetComponent<HudTarget>();
         return s;

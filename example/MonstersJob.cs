@@ -21,6 +21,8 @@ public static class MonstersJob
     // The level's monsters by name; the loaded warrior is FightMgr.Instance.activeWarrior.
     public static Dictionary<string, GameUnit> Setup(JsonData input)
     {
+        Host.MainCamera(new Vector3(0f, 12f, -16f));
+        Host.UIRoot();
         var units = new Dictionary<string, GameUnit>();
         foreach (JsonData row in input["creatures"])
         {

@@ -20,6 +20,7 @@ public static class Pvp2Job
     {
         var s = new Pvp2Scene();
         s.camera = Host.MainCamera(Host.Vec(input["camera"]));
+        Host.UIRoot();
         LevelLoader.Instance.CurLevel = new LevelBase();
         FightMgr.Instance.listSelfTeam.Add(Team(input["self"]));
         FightMgr.Instance.listEnemyTeam.Add(Team(input["enemy"]));

@@ -45,6 +45,7 @@ public static class Pvp3Job
     public static Pvp3Scene Setup(JsonData input, bool pvp4)
     {
         Host.MainCamera(new Vector3(0f, 12f, -16f));
+        Host.UIRoot();
         Pvp3Scene scene = new Pvp3Scene();
         scene.level = new LevelTournament();
         LevelLoader.Instance.CurLevel = scene.level;

@@ -17,10 +17,7 @@ public static class SwitchingJob
     public static SwitchingScene Setup(JsonData input)
     {
         Host.MainCamera(new Vector3(0, 10, -12));
-        var ui = new GameObject("UI Camera");
-        ui.layer = LayerMask.NameToLayer("UI");
-        ui.AddComponent<Camera>().orthographic = true;
-        new GameObject("HudPanelRoot").AddComponent<HudPanelRoot>().gameObject.layer = ui.layer;
+        Host.UIRoot();
         var s = new SwitchingScene { level = new LevelBase() };
         LevelLoader.Instance.CurLevel = s.level;
         JsonData fighters = input["fighters"];
