@@ -22,7 +22,7 @@ public class Pvp3Tests
     }
 
     [Fact]
-    public void Pvp3_fights_to_a_win_and_reports_it()
+    public void Pvp3FightsToAWinAndReportsIt()
     {
         Pvp3Scene s = Fight("pvp3.json", false);
         Engine.RunUntil(() => !s.controller.enabled, 1500);
@@ -33,7 +33,7 @@ public class Pvp3Tests
     }
 
     [Fact]
-    public void Pvp4_runs_out_of_time_as_a_loss()
+    public void Pvp4RunsOutOfTimeAsALoss()
     {
         Pvp3Scene s = Fight("pvp3-timeout.json", true);
         Engine.RunUntil(() => !s.controller.enabled, 1500);
@@ -44,7 +44,7 @@ public class Pvp3Tests
 
     // Every fighter takes the first living foe in slot order and the team mirrored from it.
     [Fact]
-    public void Pvp3_targets_the_first_living_foe_and_mirrors_its_team()
+    public void Pvp3TargetsTheFirstLivingFoeAndMirrorsItsTeam()
     {
         Pvp3Scene s = Fight("pvp3.json", false);
         Assert.All(s.selves, w => Assert.Same(s.enemies[0], Pvp3Scene.TargetOf(w)));
@@ -60,7 +60,7 @@ public class Pvp3Tests
 
     // The nearest foe within 150 (teammates are not foes), kept while it lives even when another comes nearer.
     [Fact]
-    public void Pvp4_targets_the_nearest_foe_within_150_and_keeps_it()
+    public void Pvp4TargetsTheNearestFoeWithin150AndKeepsIt()
     {
         Pvp3Scene s = Fight("pvp3.json", true);
         Assert.Same(s.enemies[2], Pvp3Scene.TargetOf(s.selves[0]));
@@ -84,7 +84,7 @@ public class Pvp3Tests
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
-    public void Control_passes_to_the_next_living_fighter(bool pvp4)
+    public void ControlPassesToTheNextLivingFighter(bool pvp4)
     {
         Pvp3Scene s = Fight("pvp3-four.json", pvp4);
         Assert.Same(s.selves[0], FightMgr.Instance.activeWarrior);
