@@ -49,7 +49,7 @@ public static class FriendbossJob
     public static void Run(string file)
     {
         Host.NewScene();
-        FriendbossScene s = Setup(Host.Read(file ?? "friendboss.json"));
+        FriendbossScene s = Setup(Host.Read(file));
         TextWriter stdout = Console.Out;
         StringWriter tap = new StringWriter();
         Console.SetOut(tap);

@@ -3,6 +3,6 @@ public static class Pvp4Job
 {
     public static void Run(string file)
     {
-        Pvp3Job.Play(file, true);
+        Pvp3Job.Play(file == "pvp4.json" ? "pvp3.json" : file, true);
     }
 }

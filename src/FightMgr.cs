@@ -58,8 +58,8 @@ public class FightMgr
         AddUnit(warrior.pid, warrior, false);
     }
 
-    // The player's side brings in its next living warrior: the switch rule of ControllerUtility first;
-    // if it refuses (switch cooldown) while the active one is dead, the first living warrior in team order.
+    // The player's side brings in its next living warrior by ControllerUtility's switch rule; a warrior
+    // on switch cooldown is brought in once its cooldown is over (the controller calls this every frame).
     public void AutoSwitchNextWarrior()
     {
         if (activeWarrior == null)
@@ -77,22 +77,7 @@ public class FightMgr
                 }
             }
         }
-        if (ControllerUtility.TryAutoSwitch(true, activeWarrior, cards.ToArray(), SwitchTo))
-        {
-            return;
-        }
-        if (!activeWarrior.isDead)
-        {
-            return;
-        }
-        foreach (Warrior warrior in listSelfWarriorTeam)
-        {
-            if (warrior != null && warrior != activeWarrior && !warrior.isDead)
-            {
-                SwitchTo(warrior.warriorCard);
-                return;
-            }
-        }
+        ControllerUtility.TryAutoSwitch(true, activeWarrior, cards.ToArray(), SwitchTo);
     }
 
     private bool SwitchTo(WarriorCard card)

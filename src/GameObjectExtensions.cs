@@ -4,13 +4,6 @@ using UnityEngine;
 
 public static class GameObjectExtensions
 {
-    // Runs the delayed actions, so they outlive their owner being hidden.
-    private class Runner : MonoBehaviour
-    {
-    }
-
-    private static Runner runner;
-
     // Parents t under parent at its origin; keepScale leaves the local scale as it was, else it is reset.
     public static void AttachTo(this Transform t, Transform parent, bool keepScale = false)
     {
@@ -48,12 +41,11 @@ public static class GameObjectExtensions
         return () => obj != null ? obj : null;
     }
 
-    // Runs action once after delay seconds of game time, unless owner is destroyed by then.
+    // Runs action once after delay seconds of game time, unless owner is destroyed by then; it runs on the
+    // game's main loop object, so it outlives its owner being hidden.
     public static void ExecuteAfter(this Component owner, Action action, float delay)
     {
-        if (runner == null)
-            runner = new GameObject("ExecuteAfter").AddComponent<Runner>();
-        runner.StartCoroutine(RunAfter(owner, action, delay));
+        GameProcedure.Instance().StartCoroutine(RunAfter(owner, action, delay));
     }
 
     private static IEnumerator RunAfter(Component owner, Action action, float delay)

@@ -64,8 +64,8 @@ public class LevelPvP2Script : LevelScript
                     warrior.team = team;
                     warrior.friendlyHpBar = true;
                     warrior.EnablePassiveSpells();
-                    // The player's side waits for ControllerPvP2 to unpause its AI.
-                    warrior.gameObject.AddMissingComponent<LevelPvP2WarriorAI>().pause = team == 0;
+                    // Every warrior's AI runs; ControllerPvP2 pauses the one the player controls.
+                    warrior.gameObject.AddMissingComponent<LevelPvP2WarriorAI>();
                     warriors[index] = warrior;
                     loading--;
                     Debug.Log("LevelPvP2Script: " + warrior.name + " loaded, team " + team);

@@ -48,7 +48,8 @@ public class NormalCreatureAI : MonoBehaviour
             return;
         Vector3 delta = target.transform.position - transform.position;
         delta.y = 0f;
-        if (delta.magnitude > attackRange)
+        // A small margin: the last step lands on attackRange, give or take float error.
+        if (delta.magnitude > attackRange + 0.01f)
         {
             if (canMove)
             {

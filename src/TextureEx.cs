@@ -1,23 +1,10 @@
-using UnityEngine;
-
-// A texture by path, loaded from Resources on first use.
+// A texture by its path; the UI that shows it loads it.
 public class TextureEx
 {
     public string path;
-    private Object asset;
 
     public TextureEx(string path)
     {
         this.path = path;
-    }
-
-    public Object texture
-    {
-        get
-        {
-            if (asset == null)
-                asset = Resources.Load(path);
-            return asset;
-        }
     }
 }

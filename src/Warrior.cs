@@ -100,10 +100,7 @@ public class Warrior : GameUnit
     {
         WarriorController c = GetWarriorController();
         if (c != null)
-        {
-            c.target = null;
             c.SetDestPoint(transform.position, false);
-        }
     }
 
     public void AcquireSilence()

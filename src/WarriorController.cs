@@ -121,15 +121,18 @@ public class WarriorController : MonoBehaviour
         }
     }
 
-    // Steps towards goal until within stopDistance; false when already there.
+    // Steps towards goal until within stopDistance; false once there.
     bool MoveTowards(Vector3 goal, float stopDistance)
     {
         Vector3 delta = goal - transform.position;
         delta.y = 0f;
         float dist = delta.magnitude;
         // The last step lands on stopDistance; the margin keeps float error from making it "still moving".
-        if (dist <= stopDistance + 0.01f || warrior.movementType == MovementTypes.NetNormal)
+        if (dist <= stopDistance + 0.01f)
             return false;
+        // The network moves a NetNormal warrior: it is not walked here, only waited for.
+        if (warrior.movementType == MovementTypes.NetNormal)
+            return true;
         warrior.FaceTo(goal);
         float speed = property != null && property.moveSpeed > 0f ? property.moveSpeed : 5f;
         transform.position += delta / dist * Mathf.Min(speed * Time.deltaTime, dist - stopDistance);

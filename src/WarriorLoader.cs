@@ -15,7 +15,6 @@ public static class WarriorLoader
             GameObject avatar = asset != null ? (GameObject)UnityEngine.Object.Instantiate(asset) : new GameObject();
             avatar.name = "Avatar";
             avatar.transform.AttachTo(go.transform);
-            go.AddComponent<NavMeshAgent>();
             Warrior warrior = go.AddComponent<Warrior>();
             warrior.warriorCard = card;
             go.AddComponent<WarriorController>();
