@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using LitJson;
-using UnityEngine;
 
 public static class ChatHideTemplateData
 {
@@ -10,10 +8,7 @@ public static class ChatHideTemplateData
     public static string ReplaceHideWords(string text)
     {
         if (words == null)
-        {
-            TextAsset asset = Resources.Load<TextAsset>("Data/hide_words");
-            words = asset != null ? JsonMapper.ToObject<List<string>>(asset.text) : new List<string>();
-        }
+            words = JsonHelper.LoadResource<List<string>>("Data/hide_words");
         if (string.IsNullOrEmpty(text))
             return text;
         foreach (string word in words)

@@ -45,13 +45,7 @@ public class GameConfig : UnityEngine.Object
 
     static GameConfig Load()
     {
-        TextAsset asset = Resources.Load<TextAsset>(DataPath);
-        if (asset == null)
-        {
-            Debug.LogError("GameConfig: no data file " + DataPath);
-            return new GameConfig();
-        }
-        GameConfig config = JsonMapper.ToObject<GameConfig>(asset.text);
+        GameConfig config = JsonHelper.LoadResource<GameConfig>(DataPath);
         if (config.serverList == null)
             config.serverList = new List<ServerInfo>();
         // The last server the player chose (saved by SetCurrentServer), else the first of the list.

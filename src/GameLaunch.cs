@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using LitJson;
 
 public static class GameLaunch
 {
@@ -31,12 +30,7 @@ public static class GameLaunch
     public static string GetErrorText(string key)
     {
         if (errorTexts == null)
-        {
-            TextAsset asset = Resources.Load<TextAsset>("Config/error_texts");
-            errorTexts = asset != null
-                ? JsonMapper.ToObject<Dictionary<string, string>>(asset.text)
-                : new Dictionary<string, string>();
-        }
+            errorTexts = JsonHelper.LoadResource<Dictionary<string, string>>("Config/error_texts");
         string text;
         return errorTexts.TryGetValue(key, out text) ? text : key;
     }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using LitJson;
 using UnityEngine;
 
 // The Lua side's constants and messages, read from "Lua/constants" in Resources.
@@ -18,10 +17,7 @@ public static class TemplateLuaData
         get
         {
             if (tables == null)
-            {
-                TextAsset asset = Resources.Load<TextAsset>("Lua/constants");
-                tables = asset != null ? JsonMapper.ToObject<LuaTables>(asset.text) : new LuaTables();
-            }
+                tables = JsonHelper.LoadResource<LuaTables>("Lua/constants");
             return tables;
         }
     }
