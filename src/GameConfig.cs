@@ -49,15 +49,15 @@ public class GameConfig : UnityEngine.Object
         if (config.serverList == null)
             config.serverList = new List<ServerInfo>();
         // The last server the player chose (saved by SetCurrentServer), else the first of the list.
-        config.currentServer = config.FindServer(PlayerPrefs.GetString(LastServerKey, string.Empty));
-        if (config.currentServer == null && config.serverList.Count > 0)
-            config.currentServer = config.serverList[0];
+        config.currentServer = config.FindServer(PlayerPrefs.GetString(LastServerKey, string.Empty), true);
         return config;
     }
 
-    ServerInfo FindServer(string id)
+    // The server of that id; orFirst: else the first of the list.
+    ServerInfo FindServer(string id, bool orFirst)
     {
-        return serverList.Find(s => s.id == id);
+        ServerInfo server = serverList.Find(s => s.id == id);
+        return server == null && orFirst && serverList.Count > 0 ? serverList[0] : server;
     }
 
     // Takes the version data (app version and its flags) from the data file again; the server choice stays.
@@ -72,7 +72,7 @@ public class GameConfig : UnityEngine.Object
     // id: a server of the list; save: remember it as the player's last server.
     public static void SetCurrentServer(string id, bool save)
     {
-        ServerInfo server = Instance.FindServer(id);
+        ServerInfo server = Instance.FindServer(id, false);
         if (server == null)
         {
             Debug.LogWarning("GameConfig: no server " + id);
@@ -92,9 +92,7 @@ public class GameConfig : UnityEngine.Object
         GameConfig config = Instance;
         config.serverList = JsonMapper.ToObject<List<ServerInfo>>(JsonHelper.TrimJson(json));
         string currentId = config.currentServer != null ? config.currentServer.id : string.Empty;
-        config.currentServer = config.FindServer(currentId);
-        if (config.currentServer == null && config.serverList.Count > 0)
-            config.currentServer = config.serverList[0];
+        config.currentServer = config.FindServer(currentId, true);
     }
 
     public string GetCurrentServerText()
