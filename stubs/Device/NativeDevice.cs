@@ -14,8 +14,6 @@ public abstract class NativeDevice
     public int freeSpace = 1024 * 1024 * 1024;
     public int networkStatus = 1;
     public string clipboardText = string.Empty;
-    // The button index an alert answers with (0 = first).
-    public int alertButton;
 
     public string GetPersistentPath() => Application.persistentDataPath;
     public void OpenUrl(string url) => Application.OpenURL(url);
@@ -26,9 +24,10 @@ public abstract class NativeDevice
 
     public void ShowAlert(string title, string msg, string ok, string cancel, Action<int> onCallback)
     {
-        Note("ShowAlert", title, msg, alertButton);
+        // answered with the first button
+        Note("ShowAlert", title, msg, 0);
         if (onCallback != null)
-            onCallback(alertButton);
+            onCallback(0);
     }
 
     public void LogoutSDK()

@@ -6,13 +6,10 @@ public class UILabel : UIWidget
     public enum Overflow
     {
         ShrinkContent,
-        ClampContent,
-        ResizeFreely,
         ResizeHeight,
     }
 
     public int fontSize = 20;
-    public int spacingY;
     [SerializeField] protected string mText = string.Empty;
     [SerializeField] protected Overflow mOverflow = Overflow.ShrinkContent;
 
@@ -20,7 +17,7 @@ public class UILabel : UIWidget
     public Overflow overflowMethod { get => mOverflow; set { mOverflow = value; ProcessText(); } }
     public override int width { get => mWidth; set { mWidth = value; ProcessText(); } }
 
-    // ASCII chars are fontSize/2 wide, others (CJK) fontSize; lines are fontSize+spacingY high.
+    // ASCII chars are fontSize/2 wide, others (CJK) fontSize; lines are fontSize high.
     // Wraps before a char that would pass maxWidth; maxWidth <= 0 wraps only at '\n'.
     public Vector2 CalculatePrintedSize(string value, int maxWidth)
     {
@@ -45,18 +42,12 @@ public class UILabel : UIWidget
             line += w;
             widest = Mathf.Max(widest, line);
         }
-        return new Vector2(widest, lines * (fontSize + spacingY));
+        return new Vector2(widest, lines * fontSize);
     }
 
     protected void ProcessText()
     {
-        if (mOverflow == Overflow.ResizeFreely)
-        {
-            Vector2 size = CalculatePrintedSize(mText, 0);
-            mWidth = Mathf.CeilToInt(size.x);
-            mHeight = Mathf.CeilToInt(size.y);
-        }
-        else if (mOverflow == Overflow.ResizeHeight)
+        if (mOverflow == Overflow.ResizeHeight)
         {
             mHeight = Mathf.CeilToInt(CalculatePrintedSize(mText, mWidth).y);
         }

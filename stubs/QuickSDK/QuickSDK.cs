@@ -9,8 +9,6 @@ namespace quicksdk
     public class QuickSDK
     {
         internal static QuickSDK instance;
-        // Only a test may let a charge succeed.
-        internal bool payAnswersPaid;
 
         // Host values: the account login answers with (null: login fails), the channel's answers.
         public UserInfo account;
@@ -62,13 +60,7 @@ namespace quicksdk
             order = orderInfo;
             Log("pay " + orderInfo.goodsName + " " + orderInfo.amount + " role " + (gameRoleInfo == null ? "none" : gameRoleInfo.gameRoleID));
             PayResult result = new PayResult { orderId = string.Empty, cpOrderId = orderInfo.cpOrderID, extraParam = orderInfo.extrasParams };
-            if (payAnswersPaid)
-            {
-                result.orderId = "Q" + orderInfo.cpOrderID;
-                Answer(l => l.onPaySuccess(result));
-            }
-            else
-                Answer(l => l.onPayFailed(result));
+            Answer(l => l.onPayFailed(result));
         }
 
         public void exit() => Answer(l => l.onExitSuccess());

@@ -5,7 +5,6 @@ public sealed class Camera : Behaviour
 {
     public float fieldOfView = 60f;
     public float nearClipPlane = 0.3f;
-    public float farClipPlane = 1000f;
     public float orthographicSize = 5f;
     public bool orthographic;
     float fixedAspect;
@@ -58,11 +57,7 @@ public sealed class Camera : Behaviour
         return transform.position + transform.rotation * l;
     }
 
-    public Vector3 WorldToScreenPoint(Vector3 position) => ViewportToScreenPoint(WorldToViewportPoint(position));
-
     public Vector3 ScreenToViewportPoint(Vector3 position) => new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z);
-
-    public Vector3 ViewportToScreenPoint(Vector3 position) => new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z);
 
     public Ray ScreenPointToRay(Vector3 position)
     {
@@ -89,8 +84,6 @@ public struct Ray
 
     public Vector3 origin { get; }
     public Vector3 direction { get; }
-
-    public Vector3 GetPoint(float distance) => origin + direction * distance;
 }
 
 public struct RaycastHit
@@ -112,25 +105,7 @@ public struct LayerMask
 {
     static readonly string[] names = { "Default", null, null, null, null, "UI", null, null, "Floor", "GameUnit" };
 
-    public int value;
-
-    public static implicit operator int(LayerMask m) => m.value;
-
-    public static implicit operator LayerMask(int v) => new LayerMask { value = v };
-
     public static int NameToLayer(string layerName) => layerName == null ? -1 : System.Array.IndexOf(names, layerName);
 
     public static string LayerToName(int layer) => layer >= 0 && layer < names.Length ? names[layer] ?? "" : "";
-
-    public static int GetMask(params string[] layerNames)
-    {
-        int mask = 0;
-        foreach (var n in layerNames)
-        {
-            int l = NameToLayer(n);
-            if (l >= 0)
-                mask |= 1 << l;
-        }
-        return mask;
-    }
 }

@@ -6,17 +6,12 @@ namespace UnityEngine;
 public static class Input
 {
     static HashSet<KeyCode> held = new HashSet<KeyCode>();
-    static Dictionary<KeyCode, int> downFrame = new Dictionary<KeyCode, int>();
     static Dictionary<KeyCode, int> upFrame = new Dictionary<KeyCode, int>();
     static Dictionary<string, float> axes = new Dictionary<string, float>();
 
     public static Vector3 mousePosition { get; set; }
 
-    public static bool anyKey => held.Count > 0;
-
-    public static int touchCount => 0;
-
-    // a change made between frames shows in GetKeyDown/GetKeyUp during the next frame only
+    // a release made between frames shows in GetKeyUp during the next frame only
     public static void SetKey(KeyCode key, bool pressed)
     {
         if (pressed == held.Contains(key))
@@ -24,23 +19,17 @@ public static class Input
         if (pressed)
             held.Add(key);
         else
+        {
             held.Remove(key);
-        (pressed ? downFrame : upFrame)[key] = Time.frameCount + 1;
+            upFrame[key] = Time.frameCount + 1;
+        }
     }
-
-    public static void SetMouseButton(int button, bool pressed) => SetKey(KeyCode.Mouse0 + button, pressed);
 
     public static void SetAxis(string axisName, float value) => axes[axisName] = value;
 
     public static bool GetKey(KeyCode key) => held.Contains(key);
 
-    public static bool GetKeyDown(KeyCode key) => OnThisFrame(downFrame, key);
-
     public static bool GetKeyUp(KeyCode key) => OnThisFrame(upFrame, key);
-
-    public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
-
-    public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
 
     public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 
@@ -49,8 +38,6 @@ public static class Input
         float v;
         return axes.TryGetValue(axisName, out v) ? v : 0f;
     }
-
-    public static float GetAxisRaw(string axisName) => GetAxis(axisName);
 
     static bool OnThisFrame(Dictionary<KeyCode, int> frames, KeyCode key)
     {
@@ -61,7 +48,6 @@ public static class Input
     internal static void Clear()
     {
         held.Clear();
-        downFrame.Clear();
         upFrame.Clear();
         axes.Clear();
         mousePosition = Vector3.zero;

@@ -97,8 +97,6 @@ public class Component : Object
 
     public T GetComponent<T>() => go.GetComponent<T>();
 
-    public T[] GetComponents<T>() => go.GetComponents<T>();
-
     public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
 
     public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
@@ -149,19 +147,6 @@ public class MonoBehaviour : Behaviour
         return co;
     }
 
-    public void StopCoroutine(Coroutine routine)
-    {
-        if (routine != null)
-            routine.done = true;
-    }
-
-    public void StopCoroutine(IEnumerator routine)
-    {
-        foreach (var co in Engine.coroutines)
-            if (co.owner == this && co.routine == routine)
-                co.done = true;
-    }
-
     public void StopAllCoroutines() => Engine.StopCoroutines(this);
 }
 
@@ -197,8 +182,6 @@ public sealed class GameObject : Object
     }
 
     public Transform transform => tr;
-
-    public GameObject gameObject => this;
 
     public bool activeInHierarchy => activeSelf && !destroyed && (tr.parentT == null || tr.parentT.gameObject.activeInHierarchy);
 

@@ -27,12 +27,6 @@ public class Transform : Component, IEnumerable
 
     public Vector3 lossyScale => parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale);
 
-    public Vector3 eulerAngles
-    {
-        get { return rotation.eulerAngles; }
-        set { rotation = Quaternion.Euler(value); }
-    }
-
     public Vector3 localEulerAngles
     {
         get { return localRotation.eulerAngles; }
@@ -47,21 +41,15 @@ public class Transform : Component, IEnumerable
 
     public Vector3 right => rotation * Vector3.right;
 
-    public Vector3 up => rotation * Vector3.up;
-
     public Transform parent
     {
         get { return parentT; }
         set { SetParent(value, true); }
     }
 
-    public Transform root => parentT == null ? this : parentT.root;
-
     public int childCount => children.Count;
 
     public Transform GetChild(int index) => children[index];
-
-    public void SetParent(Transform p) => SetParent(p, true);
 
     public void SetParent(Transform p, bool worldPositionStays)
     {
@@ -108,19 +96,6 @@ public class Transform : Component, IEnumerable
     public Vector3 TransformPoint(Vector3 p) => rotation * Vector3.Scale(lossyScale, p) + position;
 
     public Vector3 InverseTransformPoint(Vector3 p) => Div(Quaternion.Inverse(rotation) * (p - position), lossyScale);
-
-    public Vector3 TransformDirection(Vector3 d) => rotation * d;
-
-    public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-
-    public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
-
-    public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-    {
-        Vector3 d = worldPosition - position;
-        if (d.sqrMagnitude > 0f)
-            rotation = Quaternion.LookRotation(d, worldUp);
-    }
 
     public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 

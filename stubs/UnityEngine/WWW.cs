@@ -18,13 +18,11 @@ public class WWW : IDisposable
     readonly CancellationTokenSource cancel = new CancellationTokenSource();
     readonly Task request;
 
-    public string url { get; }
     public string error { get; private set; }
     public byte[] bytes { get; private set; }
 
     public WWW(string url)
     {
-        this.url = url;
         string target = Redirect(url);
         request = Task.Run(() => Fetch(target));
     }
@@ -82,6 +80,4 @@ public class WWW : IDisposable
         }
         return sb.ToString();
     }
-
-    public static string UnEscapeURL(string s) => Uri.UnescapeDataString((s ?? "").Replace('+', ' '));
 }
