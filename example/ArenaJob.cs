@@ -21,30 +21,20 @@ public static class ArenaJob
         new GameObject("LevelScript").AddComponent<LevelScript>().VibrateOnEnd = "vibrate_10";
         var scene = new ArenaScene { level = new LevelTournament() };
         LevelLoader.Instance.CurLevel = scene.level;
-        foreach (string side in new[] { "self", "enemy" })
-        {
-            var team = new FightTeam();
-            foreach (JsonData card in input[side])
-            {
-                team.warriors.Add(Host.Read<WarriorCard>(card));
-            }
-            (side == "self" ? FightMgr.Instance.listSelfTeam : FightMgr.Instance.listEnemyTeam).Add(team);
-        }
+        FightMgr.Instance.listSelfTeam.Add(Host.Team(input["self"]));
+        FightMgr.Instance.listEnemyTeam.Add(Host.Team(input["enemy"]));
         GameMode.IsInNewCJYX = (bool)input["IsInNewCJYX"];
         GameMode.IsHeroJoinSeq = (bool)input["IsHeroJoinSeq"];
         var c = new GameObject("ControllerPvP").AddComponent<ControllerPvP>();
-        c.selfSpawnPoints = new Transform[3];
-        c.enemySpawnPoints = new Transform[3];
-        for (int i = 0; i < 3; i++)
-        {
-            c.selfSpawnPoints[i] = Host.Point("SelfSpawn" + i, new Vector3(-6, 0, 2 * i));
-            c.enemySpawnPoints[i] = Host.Point("EnemySpawn" + i, new Vector3(6, 0, 2 * i));
-        }
-        c.cameraStartPoint = Host.Point("CameraStart", new Vector3(0, 10, -12));
-        c.cameraStopPoint = Host.Point("CameraStop", new Vector3(0, 8, -8));
-        c.leftSecs = Host.F(input["leftSecs"]);
+        Host.ArenaPoints(c, i => new Vector3(-6, 0, 2 * i), i => new Vector3(6, 0, 2 * i), Quaternion.identity, new Vector3(0, 10, -12), new Vector3(0, 8, -8), Host.F(input["leftSecs"]));
         scene.controller = c;
         return scene;
+    }
+
+    // Frames until the fight has begun: the controller is up, not paused, and the player has an active warrior.
+    public static void WaitForFight()
+    {
+        Engine.RunUntil(() => ControllerPvP.Instance != null && !FightMgr.pause && FightMgr.Instance.activeWarrior != null, 300);
     }
 
     // An input file may name a base file and change some of its keys (the extra runs).
@@ -69,28 +59,23 @@ public static class ArenaJob
         ArenaScene s = Setup(Load(file));
         ControllerPvP c = s.controller;
         Host.Print($"arena: leftSecs {c.leftSecs}, IsInNewCJYX {GameMode.IsInNewCJYX}, IsHeroJoinSeq {GameMode.IsHeroJoinSeq}");
-        // The game's log is read here: hits are summed; deaths, the result and problems shown.
-        TextWriter stdout = Console.Out;
-        var log = new StringWriter();
-        Console.SetOut(log);
-        Engine.RunUntil(() => ControllerPvP.Instance != null && !FightMgr.pause && FightMgr.Instance.activeWarrior != null, 300);
+        // The game's log is read here: the loading's is left out; then hits are summed; deaths, the result and problems shown.
+        Host.Capture(WaitForFight);
         float t0 = Time.time;
-        Action<string> say = text => stdout.WriteLine($"  {Time.time - t0,6:0.0}s {text}");
+        Action<string> say = text => Host.Print($"  {Time.time - t0,6:0.0}s {text}");
         Func<Warrior, string> hp = w => $"{w.name} {w.hp:0}/{w.maxHp:0}";
-        stdout.WriteLine("loaded:");
+        Host.Print("loaded:");
         foreach (Warrior w in FightMgr.Instance.listSelfWarriorTeam.Concat(c.enemyWarriors))
         {
-            stdout.WriteLine($"  team {w.team} {w.warriorCard.entry} {hp(w)}" + (w.warriorCard.isCaptain ? " captain" : "") + (w.isFarAway ? " (bench)" : $" at {w.transform.position}"));
+            Host.Print($"  team {w.team} {w.warriorCard.entry} {hp(w)}" + (w.warriorCard.isCaptain ? " captain" : "") + (w.isFarAway ? " (bench)" : $" at {w.transform.position}"));
         }
-        stdout.WriteLine("fight (hits summed at the end):");
+        Host.Print("fight (hits summed at the end):");
         var hits = new SortedDictionary<string, float[]>();
         var helpers = new HashSet<Warrior>();
         Warrior enemy0 = c.enemyWarriors[0], active = FightMgr.Instance.activeWarrior;
         for (int frame = 0; frame < 20000 && c.enabled; frame++)
         {
-            log.GetStringBuilder().Clear();
-            Engine.Step();
-            foreach (string line in log.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries))
+            foreach (string line in Host.Capture(Engine.Step).Split('\n', StringSplitOptions.RemoveEmptyEntries))
             {
                 if (line.StartsWith("[log] [hit] "))
                 {
@@ -104,6 +89,7 @@ public static class ArenaJob
                     say(line.Replace("[log] ", ""));
                 }
             }
+            Warrior was0 = enemy0; // slot 0 before this frame
             if (c.enemyWarriors[0] != enemy0)
             {
                 say($"enemy switch ({(enemy0.isDead ? "death" : "low hp")}) {hp(enemy0)} -> {hp(c.enemyWarriors[0])}");
@@ -122,11 +108,10 @@ public static class ArenaJob
                 }
                 else if (!w.isCastingHelperSkill && helpers.Remove(w))
                 {
-                    say($"{w.name}'s helper callback: " + (w == enemy0 ? "slot 0 had died, switched in" : $"slot 0 alive ({hp(enemy0)}), {w.name} far away {w.isFarAway}"));
+                    say($"{w.name}'s helper callback: slot 0 {(was0.isDead ? "had died" : "alive")} ({hp(was0)}), {w.name} " + (w == enemy0 ? "switched in" : $"far away {w.isFarAway}"));
                 }
             }
         }
-        Console.SetOut(stdout);
         Host.Print("hits:");
         foreach (var pair in hits)
         {

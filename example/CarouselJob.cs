@@ -17,8 +17,7 @@ public static class CarouselJob
     public static CarouselScene Setup(JsonData input)
     {
         var s = new CarouselScene();
-        var root = new GameObject("UI Root");
-        root.layer = LayerMask.NameToLayer("UI");
+        GameObject root = Host.UIRoot().gameObject;
         var panel = Child("Panel", root).AddComponent<UIPanel>();
         JsonData clip = input["clip"];
         panel.baseClipRegion = new Vector4(Host.F(clip[0]), Host.F(clip[1]), Host.F(clip[2]), Host.F(clip[3]));
@@ -68,11 +67,7 @@ public static class CarouselJob
         int times = step.Count > 2 ? (int)step[step.Count - 1] : 0;
         if (verb == "drag")
         {
-            for (int i = 0; i < times; i++)
-            {
-                touch.OnDrag(new Vector2(Host.F(step[2]), Host.F(step[3])));
-                Host.Print(what + Items(s));
-            }
+            Drag(touch, Host.F(step[2]), Host.F(step[3]), times, () => Host.Print(what + Items(s)));
             return;
         }
         if (verb == "horizontalOnly")
@@ -86,7 +81,7 @@ public static class CarouselJob
         }
         else if (verb == "stretchTo")
         {
-            s.view.StretchToTarget(s.view.GetLstItems().First(it => it.dataIndex == (int)step[1]));
+            s.view.StretchToTarget(Item(s, (int)step[1]));
         }
         else
         {
@@ -101,6 +96,22 @@ public static class CarouselJob
                 Host.Print(("  frame " + i).PadRight(19) + Items(s));
             }
         }
+    }
+
+    // Drags the given times, calling after (if given) after each drag.
+    public static void Drag(LitUITouchLuaEvent touch, float x, float y, int times, System.Action after = null)
+    {
+        for (int i = 0; i < times; i++)
+        {
+            touch.OnDrag(new Vector2(x, y));
+            after?.Invoke();
+        }
+    }
+
+    // The item showing the entry of that data index.
+    public static BowScrollViewItem Item(CarouselScene s, int dataIndex)
+    {
+        return s.view.GetLstItems().First(it => it.dataIndex == dataIndex);
     }
 
     // The items left to right: data index, angle, scale, depth of the card; '-' for an item without data.

@@ -12,12 +12,7 @@ public static class GuideJob
         LevelGuideStage.current = new LevelGuideStage();
         LevelLoader.Instance.CurLevel = LevelGuideStage.current;
         Player.mainPlayer = new Player();
-        var team = new FightTeam();
-        foreach (JsonData hero in input["heroes"])
-        {
-            team.warriors.Add(Host.Read<WarriorCard>(hero));
-        }
-        FightMgr.Instance.listSelfTeam.Add(team);
+        FightMgr.Instance.listSelfTeam.Add(Host.Team(input["heroes"]));
         foreach (JsonData c in input["creatures"])
         {
             NewCreature(c);
@@ -49,9 +44,7 @@ public static class GuideJob
     static void NewCreature(JsonData c)
     {
         int templateId = (int)c["template"];
-        var go = new GameObject("Creature_" + templateId + "_" + (int)c["priority"]);
-        go.transform.position = Host.Vec(c["position"]);
-        new GameObject("Avatar").transform.AttachTo(go.transform);
+        var go = Host.Unit("Creature_" + templateId + "_" + (int)c["priority"], Host.Vec(c["position"]));
         var creature = go.AddComponent<Creature>();
         creature.templateData = TemplateDict<int, CreatureTemplate>.GetTemplate(templateId);
         creature.combatPropId = (int)c["combatProp"];

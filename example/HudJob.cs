@@ -33,11 +33,15 @@ public static class HudJob
 
     public static Warrior NewUnit(string name, Vector3 position)
     {
-        var go = new GameObject(name);
-        go.transform.position = position;
-        new GameObject("Avatar").transform.SetParent(go.transform, false);
+        var go = Host.Unit(name, position);
         go.AddComponent<HudTarget>();
         return go.AddComponent<Warrior>();
+    }
+
+    // Frames until the unit's panel has loaded; how many.
+    public static int LoadPanel(HudScene s)
+    {
+        return Engine.RunUntil(() => s.panel != null, 10);
     }
 
     public static void Move(HudScene s, Vector3 position)
@@ -51,7 +55,7 @@ public static class HudJob
         Host.NewScene();
         JsonData input = Host.Read(file);
         HudScene s = Setup(input);
-        int frames = Engine.RunUntil(() => s.panel != null, 10);
+        int frames = LoadPanel(s);
         HudPanelLogic p = s.panel;
         Host.Print("panel " + p.name + " loaded after " + frames + " frames, under " + p.transform.parent.name
             + " on layer " + LayerMask.LayerToName(p.gameObject.layer) + ", cameras " + p.gameCamera.name + " / " + p.uiCamera.name);

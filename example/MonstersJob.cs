@@ -26,12 +26,8 @@ public static class MonstersJob
         var units = new Dictionary<string, GameUnit>();
         foreach (JsonData row in input["creatures"])
         {
-            GameObject go = new GameObject((string)row["name"]);
+            GameObject go = Host.Unit((string)row["name"], Host.Vec(row["at"]), "Avatars/blank");
             go.SetActive(false); // fields are set before the scripts wake, as a scene loads them
-            go.transform.position = Host.Vec(row["at"]);
-            GameObject avatar = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Avatars/blank"));
-            avatar.name = "Avatar";
-            avatar.transform.AttachTo(go.transform);
             GameUnit unit = (GameUnit)go.AddComponent(typeof(GameUnit).Assembly.GetType((string)row["kind"]));
             Fill(unit, row);
             if (unit is Creature)
@@ -100,8 +96,7 @@ public static class MonstersJob
     static void Gone(GameUnit u, string name)
     {
         Until(() => u == null, 10);
-        Say("{0} destroyed; reported dead {1} time(s)", name,
-            LuaSystem.Instance().calls.Count(c => c.name == "OnGameUnitDead" && ReferenceEquals(c.args[0], u)));
+        Say("{0} destroyed; reported dead {1} time(s)", name, Host.LuaCalls("OnGameUnitDead", u).Count());
     }
 
     public static void Run(string file)
@@ -145,7 +140,7 @@ public static class MonstersJob
             float before = boss.weakarmor;
             Engine.Step();
             if (!boss.isWeak)
-                Say("recovery past the maximum: gauge clamped to {0}", boss.weakarmor);
+                Say("out of the weak state: gauge {0}, weak {1}", boss.weakarmor, boss.isWeak);
             else if (boss.weakarmor != before)
                 Say("recovery +{0} -> {1}{2}", boss.weakarmor - before, boss.weakarmor, boss.stun ? " (stunned: half)" : "");
             if (boss.weakarmor != before && ++ticks == 3)

@@ -18,19 +18,31 @@ public static class PlatformJob
     // statistics and game hosts, recording each request and answering with the file's text (an error on /fail...).
     public class PlatformScene : IDisposable
     {
-        readonly HttpListener listener = new HttpListener();
+        HttpListener listener;
         public readonly ConcurrentQueue<string> requests = new ConcurrentQueue<string>();
         public string address;
         public LoginPanel login;
 
         public void Serve(string answer)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            address = "127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            listener.Prefixes.Add("http://" + address + "/");
-            listener.Start();
+            // A free port, though another program may take it before the listener starts: then another, up to five times.
+            for (int tries = 1; listener == null; tries++)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                address = "127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+                var l = new HttpListener();
+                l.Prefixes.Add("http://" + address + "/");
+                try
+                {
+                    l.Start();
+                    listener = l;
+                }
+                catch (HttpListenerException) when (tries < 5)
+                {
+                }
+            }
             Task.Run(() =>
             {
                 while (listener.IsListening)
@@ -58,7 +70,6 @@ public static class PlatformJob
         GameConfig.Instance = config;
         AndroidUtils.instance = Host.Read<AndroidUtils>(input["device"]);
         IOSUtils.instance = Host.Read<IOSUtils>(input["device"]);
-        ClipboardHelper.clipBoard = string.Empty;
         GameClient.account = new GameAccount { name = (string)input["gameAccount"] };
         Player.mainPlayer = new Player();
         var s = new PlatformScene();
@@ -72,10 +83,10 @@ public static class PlatformJob
         return s;
     }
 
-    // Waits (in frames) until the 30 s cache of PlatformUtils has run out.
-    static void PassCache()
+    // Waits (in frames) the real seconds given, by default until the 30 s cache of PlatformUtils has run out.
+    public static void PassCache(float secs = 31f)
     {
-        float until = Time.realtimeSinceStartup + 31f;
+        float until = Time.realtimeSinceStartup + secs;
         Engine.RunUntil(() => Time.realtimeSinceStartup >= until, 2000);
     }
 
@@ -145,7 +156,8 @@ public static class PlatformJob
         foreach (JsonData level in input["levels"])
         {
             Player.mainPlayer.level = (int)level;
-            string log = SdkJob.Logged(PlatformUtils.OnUserEnterServer);
+            string log = Host.Capture(PlatformUtils.OnUserEnterServer);
+            Console.Write(log);
             Host.Print("OnUserEnterServer at level " + level + ": old player " + log.Contains("SetOldPlayer"));
         }
 

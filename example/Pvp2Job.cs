@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Text;
 using LitJson;
 using UnityEngine;
 
@@ -22,8 +20,8 @@ public static class Pvp2Job
         s.camera = Host.MainCamera(Host.Vec(input["camera"]));
         Host.UIRoot();
         LevelLoader.Instance.CurLevel = new LevelBase();
-        FightMgr.Instance.listSelfTeam.Add(Team(input["self"]));
-        FightMgr.Instance.listEnemyTeam.Add(Team(input["enemy"]));
+        FightMgr.Instance.listSelfTeam.Add(Host.Team(input["self"]));
+        FightMgr.Instance.listEnemyTeam.Add(Host.Team(input["enemy"]));
         s.level = new GameObject("LevelPvP2").AddComponent<LevelPvP2Script>();
         s.level.selfSpawner = Host.Point("SelfSpawner", Host.Vec(input["selfSpawner"])).gameObject;
         s.level.enemySpawner = Host.Point("EnemySpawner", Host.Vec(input["enemySpawner"])).gameObject;
@@ -33,16 +31,6 @@ public static class Pvp2Job
         s.controller.yAngle = Host.F(input["controller"]["yAngle"]);
         s.controller.levelScript = s.level;
         return s;
-    }
-
-    static FightTeam Team(JsonData cards)
-    {
-        var team = new FightTeam();
-        foreach (JsonData card in cards)
-        {
-            team.warriors.Add(Host.Read<WarriorCard>(card));
-        }
-        return team;
     }
 
     // Runs frames until every warrior of both sides is in the scene, and one more for the controller to see them.
@@ -60,27 +48,32 @@ public static class Pvp2Job
         Host.NewScene();
         var input = Host.Read(file);
         var s = Setup(input);
+        // The game's log goes on to the console, its hit and miss lines counted, its cast and load lines left out.
+        var hits = new Host.HitCounter("[log] [cast]", "[log] [load]");
+        Host.Capture(() => Play(s, input, hits), hits);
+    }
+
+    static void Play(Pvp2Scene s, JsonData input, Host.HitCounter hits)
+    {
         var c = s.controller;
-        var filter = new HitFilter();
-        Console.SetOut(filter);
         Load(s);
-        Print($"== loaded at t={Time.time:0.00}; self spawner at {V(s.level.selfSpawner.transform.position)}");
+        Host.Print($"== loaded at t={Time.time:0.00}; self spawner at {s.level.selfSpawner.transform.position}");
         for (int i = 0; i < s.level.selfWarriors.Count; i++)
         {
             var w = s.level.selfWarriors[i];
-            Print($"  self {i}: {w.name} at {V(w.transform.position)} (respawn point {V(c.GetRespawnData(i).position)}), hp {w.hp}, AI paused {AIPaused(w)}");
+            Host.Print($"  self {i}: {w.name} at {w.transform.position} (respawn point {c.GetRespawnData(i).position}), hp {w.hp}, AI paused {AIPaused(w)}");
         }
-        Print("  enemies: " + string.Join(", ", s.level.enemyWarriors.Select(w => w.name + " at " + V(w.transform.position))));
+        Host.Print("  enemies: " + string.Join(", ", s.level.enemyWarriors.Select(w => w.name + " at " + w.transform.position)));
         Show(c, "active");
 
-        Print("== tap AI button, 1.5 s");
+        Host.Print("== tap AI button, 1.5 s");
         PveFightBottomPanel.instance.OnAIButton();
         Engine.Run(45);
-        Print($"  {c.activeWarrior.name} AI paused {AIPaused(c.activeWarrior)}, {filter.hits} hits so far");
+        Host.Print($"  {c.activeWarrior.name} AI paused {AIPaused(c.activeWarrior)}, {hits.hits} hits so far");
         Show(c, "active");
 
         var joy = input["joystick"];
-        Print($"== joystick ({Host.F(joy[0])}, {Host.F(joy[1])}) for {Host.F(joy[2])} s");
+        Host.Print($"== joystick ({Host.F(joy[0])}, {Host.F(joy[1])}) for {Host.F(joy[2])} s");
         Input.SetAxis("Horizontal", Host.F(joy[0]));
         Input.SetAxis("Vertical", Host.F(joy[1]));
         int paused = 0, frames = Mathf.RoundToInt(Host.F(joy[2]) / Engine.frameTime);
@@ -89,13 +82,13 @@ public static class Pvp2Job
             Engine.Step();
             paused += AIPaused(c.activeWarrior) ? 1 : 0;
         }
-        Print($"  AI paused in {paused} of {frames} frames");
+        Host.Print($"  AI paused in {paused} of {frames} frames");
         Show(c, "released");
         Input.SetAxis("Horizontal", 0f);
         Input.SetAxis("Vertical", 0f);
         float released = Time.time;
         Engine.RunUntil(() => !AIPaused(c.activeWarrior), 150);
-        Print($"  AI back on {Time.time - released:0.00} s after the stick was released");
+        Host.Print($"  AI back on {Time.time - released:0.00} s after the stick was released");
         Engine.Step();
         Show(c, "AI back");
 
@@ -103,23 +96,22 @@ public static class Pvp2Job
         {
             var old = c.activeWarrior;
             int calls = LuaSystem.Instance().calls.Count;
-            Print($"== switch button {slot} ({s.level.selfWarriors.Count} slots, active {c.activeIndex})");
+            Host.Print($"== switch button {slot} ({s.level.selfWarriors.Count} slots, active {c.activeIndex})");
             Pvp2FightPanel.OnSwitchButton(slot);
             string reported = string.Join("; ", LuaSystem.Instance().calls.Skip(calls));
-            Print($"  active slot {c.activeIndex} {c.activeWarrior.name}" + (old == c.activeWarrior ? " (unchanged)" : $", {old.name} left with AI paused {AIPaused(old)}")
+            Host.Print($"  active slot {c.activeIndex} {c.activeWarrior.name}" + (old == c.activeWarrior ? " (unchanged)" : $", {old.name} left with AI paused {AIPaused(old)}")
                 + "; reported: " + (reported.Length > 0 ? reported : "nothing"));
             Engine.Run(30);
             Show(c, "1 s later");
         }
 
-        Print("== fight on");
+        Host.Print("== fight on");
         int n = Engine.RunUntil(() => s.level.finish, 3000);
-        Print($"  finish {s.level.finish} at t={Time.time:0.00} ({n} frames), {filter.hits} hits, {LuaSystem.Instance().calls.Count} calls to Lua");
+        Host.Print($"  finish {s.level.finish} at t={Time.time:0.00} ({n} frames), {hits.hits} hits, {LuaSystem.Instance().calls.Count} calls to Lua");
         foreach (var w in s.level.selfWarriors.Concat(s.level.enemyWarriors))
         {
-            Print($"  team {w.team} {w.name}: hp {w.hp:0}/{w.maxHp}" + (w.isDead ? " dead" : ""));
+            Host.Print($"  team {w.team} {w.name}: hp {w.hp:0}/{w.maxHp}" + (w.isDead ? " dead" : ""));
         }
-        Console.SetOut(filter.inner);
     }
 
     static void Show(ControllerPvP2 c, string what)
@@ -128,27 +120,6 @@ public static class Pvp2Job
         var target = w.GetWarriorController().target;
         var cam = c.gameCamera.GetComponent<LookTargetCamera>();
         var marked = UnityEngine.Object.FindObjectsOfType<PPEffectTarget>().Where(p => p.effectType == PPEffectTarget.EffectTypes.Outline).Select(p => p.name);
-        Print($"  {what}: {w.name} at {V(w.transform.position)} hp {w.hp:0}, target {(target != null ? target.name : "none")}, outlined [{string.Join(", ", marked)}], camera looks at {V(cam.targetPosition)} from {V(cam.transform.position)}");
-    }
-
-    static string V(Vector3 v) => $"({v.x:0.0}, {v.y:0.0}, {v.z:0.0})";
-
-    static void Print(string line) => Host.Print(line);
-
-    // Counts the game's per-hit log lines instead of printing them.
-    class HitFilter : TextWriter
-    {
-        public TextWriter inner = Console.Out;
-        public int hits;
-
-        public override Encoding Encoding => inner.Encoding;
-
-        public override void WriteLine(string line)
-        {
-            if (line.StartsWith("[log] [hit]"))
-                hits++;
-            else if (!line.StartsWith("[log] [miss]") && !line.StartsWith("[log] [cast]") && !line.StartsWith("[log] [load]"))
-                inner.WriteLine(line);
-        }
+        Host.Print($"  {what}: {w.name} at {w.transform.position} hp {w.hp:0}, target {(target != null ? target.name : "none")}, outlined [{string.Join(", ", marked)}], camera looks at {cam.targetPosition} from {cam.transform.position}");
     }
 }

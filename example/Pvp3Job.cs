@@ -1,8 +1,6 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
 using LitJson;
 using UnityEngine;
 
@@ -33,10 +31,6 @@ public class Pvp3Scene
 // Host part of the 3 v 3 arena (ControllerPvP3); Pvp4Job plays ControllerPvP4 on the same scene.
 public static class Pvp3Job
 {
-    // Slot k stands on point k: self on the left, enemies on the right, enemy slot 0 across from self slot 2.
-    static readonly float[] SelfZ = { -6f, 0f, 6f };
-    static readonly float[] EnemyZ = { 6f, 0f, -6f };
-
     public static void Run(string file)
     {
         Play(file, false);
@@ -51,36 +45,13 @@ public static class Pvp3Job
         LevelLoader.Instance.CurLevel = scene.level;
         FightMgr.Instance.listSelfTeam = Host.Read<List<FightTeam>>(input["self"]);
         FightMgr.Instance.listEnemyTeam = Host.Read<List<FightTeam>>(input["enemy"]);
-        Transform[] self = SelfZ.Select((z, i) => Host.Point("SelfSpawn" + i, new Vector3(-4f, 0f, z))).ToArray();
-        Transform[] enemy = EnemyZ.Select((z, i) => Host.Point("EnemySpawn" + i, new Vector3(4f, 0f, z))).ToArray();
-        foreach (Transform t in enemy)
-            t.rotation = Quaternion.Euler(0f, 180f, 0f);
-        Transform camStart = Host.Point("CameraStart", new Vector3(0f, 12f, -16f));
-        Transform camStop = Host.Point("CameraStop", new Vector3(0f, 10f, -12f));
-        float leftSecs = LeftSecs(input);
         GameObject go = new GameObject(pvp4 ? "ControllerPvP4" : "ControllerPvP3");
-        if (pvp4)
-        {
-            ControllerPvP4 c = go.AddComponent<ControllerPvP4>();
-            c.selfSpawnPoints = self;
-            c.enemySpawnPoints = enemy;
-            c.cameraStartPoint = camStart;
-            c.cameraStopPoint = camStop;
-            c.leftSecs = leftSecs;
-            scene.controller = c;
-            scene.enemies = c.enemyWarriors;
-        }
-        else
-        {
-            ControllerPvP3 c = go.AddComponent<ControllerPvP3>();
-            c.selfSpawnPoints = self;
-            c.enemySpawnPoints = enemy;
-            c.cameraStartPoint = camStart;
-            c.cameraStopPoint = camStop;
-            c.leftSecs = leftSecs;
-            scene.controller = c;
-            scene.enemies = c.enemyWarriors;
-        }
+        MonoBehaviour c = pvp4 ? go.AddComponent<ControllerPvP4>() : go.AddComponent<ControllerPvP3>();
+        // Slot k stands on point k: self on the left, enemies on the right facing them, enemy slot 0 across from self slot 2.
+        Host.ArenaPoints(c, i => new Vector3(-4f, 0f, 6f * i - 6f), i => new Vector3(4f, 0f, 6f - 6f * i), Quaternion.Euler(0f, 180f, 0f),
+            new Vector3(0f, 12f, -16f), new Vector3(0f, 10f, -12f), LeftSecs(input));
+        scene.controller = c;
+        scene.enemies = pvp4 ? ((ControllerPvP4)c).enemyWarriors : ((ControllerPvP3)c).enemyWarriors;
         return scene;
     }
 
@@ -101,9 +72,13 @@ public static class Pvp3Job
         JsonData input = Host.Read(file);
         Pvp3Scene s = Setup(input, pvp4);
         Host.Print("== " + (pvp4 ? "pvp4 (ControllerPvP4: nearest foe within 150, kept while it lives)" : "pvp3 (ControllerPvP3: first living foe in slot order, team mirrored)") + " on " + Path.GetFileName(file));
-        TextWriter console = Console.Out;
-        HitCounter hits = new HitCounter(console);
-        Console.SetOut(hits);
+        // The game's log goes on to the console, its hit and miss lines counted.
+        var hits = new Host.HitCounter();
+        Host.Capture(() => Fight(s, input, pvp4, hits), hits);
+    }
+
+    static void Fight(Pvp3Scene s, JsonData input, bool pvp4, Host.HitCounter hits)
+    {
         RunUntilSpawned(s);
         Host.Print("-- teams as spawned");
         foreach (Warrior w in s.all)
@@ -123,7 +98,7 @@ public static class Pvp3Job
                 string was;
                 last.TryGetValue(w, out was);
                 if (state != null && state != was)
-                    Host.Print(string.Format("  t={0,5:0.0} {1,-6} {2}", Time.time, w.name, w.isDead ? "dies (" + hits.Count() + ")" : state));
+                    Host.Print(string.Format("  t={0,5:0.0} {1,-6} {2}", Time.time, w.name, w.isDead ? "dies (" + hits + ")" : state));
                 last[w] = state;
             }
             if (FightMgr.Instance.activeWarrior != active)
@@ -132,8 +107,7 @@ public static class Pvp3Job
                 active = FightMgr.Instance.activeWarrior;
             }
         }
-        Console.SetOut(console);
-        Host.Print(string.Format("-- end at t={0:0.0}, controller enabled {1}, {2}, control: {3}{4}", Time.time, s.controller.enabled, hits.Count(), active.name, active.isDead ? " (dead)" : ""));
+        Host.Print(string.Format("-- end at t={0:0.0}, controller enabled {1}, {2}, control: {3}{4}", Time.time, s.controller.enabled, hits, active.name, active.isDead ? " (dead)" : ""));
         bool panel = pvp4 ? PvpFightPanel3.controller == s.controller : PvpMercenaryFightPanel.controller == s.controller;
         Host.Print("  fight panel's controller set " + panel + ", joystick action-hide " + KofJoystickEvent.isActionHide);
         foreach (Warrior w in s.all)
@@ -147,37 +121,5 @@ public static class Pvp3Job
     {
         int i = s.selves.IndexOf(w);
         return i >= 0 ? i : s.enemies.IndexOf(w);
-    }
-
-    // Passes the game's log through but counts its hit and miss lines instead of printing them.
-    class HitCounter : TextWriter
-    {
-        readonly TextWriter inner;
-        int hits, misses;
-
-        public HitCounter(TextWriter inner)
-        {
-            this.inner = inner;
-        }
-
-        public override Encoding Encoding
-        {
-            get { return inner.Encoding; }
-        }
-
-        public override void WriteLine(string line)
-        {
-            if (line.StartsWith("[log] [hit]"))
-                hits++;
-            else if (line.StartsWith("[log] [miss]"))
-                misses++;
-            else
-                inner.WriteLine(line);
-        }
-
-        public string Count()
-        {
-            return hits + " hits, " + misses + " misses so far";
-        }
     }
 }

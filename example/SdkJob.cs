@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using LitJson;
 using quicksdk;
 using UnityEngine;
@@ -10,15 +9,9 @@ public static class SdkJob
 {
     public class SdkScene { public QUICKSDKConnector connector; public QuickSDK sdk; }
 
-    // The connector's statics as a new run has them; the SDK is given the file's account (or none).
+    // The SDK is given the file's account (or none); Host.NewScene has put the connector's statics as a new run has them.
     public static SdkScene Setup(JsonData input)
     {
-        QUICKSDKConnector.bLogined = false;
-        QUICKSDKConnector.isInited = false;
-        QUICKSDKConnector.user = null;
-        QUICKSDKConnector.gameRoleInfo = null;
-        GameClient.account = new GameAccount();
-        GameClient.loggedIn = false;
         var scene = new SdkScene { sdk = QuickSDK.getInstance() };
         scene.sdk.account = input.Keys.Contains("account") ? User(input["account"]) : null;
         scene.sdk.channel = (int)input["channel"];
@@ -28,18 +21,6 @@ public static class SdkJob
     }
 
     static UserInfo User(JsonData a) => new UserInfo { uid = (string)a["uid"], userName = (string)a["userName"], token = (string)a["token"] };
-
-    // Runs the action and returns what it logged (still printed).
-    public static string Logged(Action action)
-    {
-        TextWriter console = Console.Out;
-        var log = new StringWriter();
-        Console.SetOut(log);
-        action();
-        Console.SetOut(console);
-        Console.Write(log.ToString());
-        return log.ToString();
-    }
 
     public static void Run(string file)
     {
@@ -76,7 +57,8 @@ public static class SdkJob
         OrderInfo o = s.sdk.order;
         Host.Print("order: " + JsonMapper.ToJson(o));
         Host.Print("cpOrderID: ticks " + o.cpOrderID.Substring(0, o.cpOrderID.Length - 5) + " + " + o.cpOrderID.Substring(o.cpOrderID.Length - 5));
-        string answer = Logged(() => Engine.Run(2));
+        string answer = Host.Capture(() => Engine.Run(2));
+        Console.Write(answer);
         Host.Print("answer: " + (answer.Contains("onPayFailed") ? "unpaid (onPayFailed)" : "paid or none"));
 
         Host.Print("== onPauseGame / onResumeGame (sent to the object)");

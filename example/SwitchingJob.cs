@@ -63,9 +63,8 @@ public static class SwitchingJob
         Warrior liu = w[2];
         Action<string, bool, WarriorCard[]> tryAuto = (what, on, list) =>
         {
-            string picked = "nothing";
-            bool r = ControllerUtility.TryAutoSwitch(on, liu, list, c => { picked = c.name; return true; });
-            Host.Print($"  {what}: {r}, picked {picked}");
+            var (r, picked) = TryAuto(on, liu, list);
+            Host.Print($"  {what}: {r}, picked {picked?.name ?? "nothing"}");
         };
         Host.Print($"TryAutoSwitch, active {liu.name} (index 2):");
         ControllerUtility.SetWarriorSwitchCD(cards[3]);
@@ -112,6 +111,13 @@ public static class SwitchingJob
             marked = ControllerUtility.UpdateTargetMarking(w[0], marked);
             Host.Print($"  target {target.name}: returns {marked.name}; " + string.Join(", ", w.Select(x => x.name + " " + (x.GetComponent<PPEffectTarget>()?.effectType.ToString() ?? "-"))));
         }
+    }
+
+    // ControllerUtility.TryAutoSwitch with a switch call that takes the card it is given: its answer, and that card (or null).
+    public static (bool, WarriorCard) TryAuto(bool on, Warrior active, WarriorCard[] list)
+    {
+        WarriorCard picked = null;
+        return (ControllerUtility.TryAutoSwitch(on, active, list, c => { picked = c; return true; }), picked);
     }
 
     // Runs a carry-over call and prints each fighter before and after, its floating texts (and heal effects).

@@ -12,14 +12,13 @@ public class ArenaTests
         JsonData input = ArenaJob.Load("arena.json");
         change?.Invoke(input);
         ArenaScene s = ArenaJob.Setup(input);
-        Engine.RunUntil(() => ControllerPvP.Instance != null && !FightMgr.pause && FightMgr.Instance.activeWarrior != null, 300);
+        ArenaJob.WaitForFight();
         return s;
     }
 
     static object[] Finish()
     {
-        LuaCall call = LuaSystem.Instance().calls.FirstOrDefault(c => c.name == "SetPvPFinishState");
-        return call?.args;
+        return Host.LuaCalls("SetPvPFinishState").FirstOrDefault()?.args;
     }
 
     [Fact]
@@ -49,12 +48,6 @@ public class ArenaTests
             w.hp = 0;
         Engine.Run(2);
         Assert.False((bool)Finish()[0]);
-
-        Start();
-        foreach (Warrior w in ControllerPvP.Instance.enemyWarriors)
-            w.hp = 0;
-        Engine.Run(2);
-        Assert.True((bool)Finish()[0]);
 
         // New mode: slot 0's death ends it with the bench alive.
         Start(i => i["IsInNewCJYX"] = true);

@@ -1,38 +1,22 @@
 using System.Linq;
-using LitJson;
 using UnityEngine;
 using Xunit;
+using static CarouselJob;
 
 public class CarouselTests
 {
     const string Start = "0@0 1@-22.5 2@-45 3@-67.5 4@-90";
-    const string Input = "{\"clip\": [0, 0, 800, 400], \"anchor\": [0, -600, 0], \"itemCount\": 4, \"itemHeight\": 300,"
-        + " \"entries\": [\"A\", \"B\", \"C\", \"D\", \"E\", \"F\", \"G\", \"H\"]}";
 
     static CarouselScene Scene()
     {
         Host.NewScene();
-        return CarouselJob.Setup(JsonMapper.ToObject(Input));
-    }
-
-    static void Drag(LitUITouchLuaEvent touch, float x, float y, int times)
-    {
-        for (int i = 0; i < times; i++)
-        {
-            touch.OnDrag(new Vector2(x, y));
-        }
+        return CarouselJob.Setup(Host.Read("carousel.json"));
     }
 
     // Data index by rounded angle, left to right.
     static string Arc(CarouselScene s)
     {
-        return string.Join(" ", s.view.GetLstItems().OrderByDescending(CarouselJob.Angle)
-            .Select(it => it.dataIndex + "@" + CarouselJob.Angle(it).ToString("0.#")));
-    }
-
-    static BowScrollViewItem Item(CarouselScene s, int dataIndex)
-    {
-        return s.view.GetLstItems().First(it => it.dataIndex == dataIndex);
+        return string.Join(" ", s.view.GetLstItems().OrderByDescending(Angle).Select(it => it.dataIndex + "@" + Angle(it).ToString("0.#")));
     }
 
     [Fact]
@@ -82,9 +66,9 @@ public class CarouselTests
         Drag(s.luaTouch, -0.3f, 0f, 3);
         s.luaTouch.OnPress(false);
         Engine.Run(9);
-        Assert.NotEqual(0f, CarouselJob.Angle(Item(s, 2)), 1);
+        Assert.NotEqual(0f, Angle(Item(s, 2)), 1);
         Engine.Step();
-        Assert.Equal(0f, CarouselJob.Angle(Item(s, 2)), 3);
+        Assert.Equal(0f, Angle(Item(s, 2)), 3);
         Assert.True(s.view.IsCenterItem(Item(s, 2)));
         s.view.StretchToTarget(Item(s, 4));
         Engine.Run(10);

@@ -1,7 +1,5 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using LitJson;
 using UnityEngine;
 using Xunit;
 
@@ -9,7 +7,7 @@ public class FriendbossTests
 {
     static List<WarriorCard> Cards(int count)
     {
-        return Host.Read("friendboss.json")["cards"].Cast<JsonData>().Take(count).Select(c => Host.Read<WarriorCard>(c)).ToList();
+        return Host.Read<List<WarriorCard>>(Host.Read("friendboss.json")["cards"]).GetRange(0, count);
     }
 
     // Runs until the three slots have their heroes.

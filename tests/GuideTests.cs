@@ -1,24 +1,11 @@
-using System;
-using System.IO;
-using LitJson;
 using UnityEngine;
 using Xunit;
 
 public class GuideTests
 {
-    const string Heroes = "{ \"entry\": 101, \"name\": \"A\", \"finalProperty\": { \"maxHp\": 3000 } }, { \"entry\": 102, \"name\": \"B\" }";
-
-    static JsonData Input(string heroes)
+    static ControllerGuideStage ToControl()
     {
-        return JsonMapper.ToObject("{ \"spawnPoint\": [0, 0, 0], \"nextSpawnPoint\": [3, 0, 0], \"teleporter\": [0, 0, 12], "
-            + "\"camera\": [0, 10, -12], \"delayDoAction\": 0.5, \"actionTime\": 1, \"heroes\": [" + heroes + "], "
-            + "\"creatures\": [ { \"template\": 1001, \"combatProp\": 2005, \"priority\": 0, \"position\": [2, 0, 8] } ], "
-            + "\"bossLoader\": { \"template\": 1003, \"combatProp\": 2003, \"priority\": 9, \"position\": [0, 0, 80] } }");
-    }
-
-    static ControllerGuideStage ToControl(string heroes)
-    {
-        ControllerGuideStage stage = GuideJob.Setup(Input(heroes));
+        ControllerGuideStage stage = GuideJob.Setup(Host.Read("guide.json"));
         Engine.RunUntil(() => FightMgr.Instance.activeWarrior != null, 200);
         return stage;
     }
@@ -27,10 +14,10 @@ public class GuideTests
     public void TutorialHandsOverSwitchesAndTeleports()
     {
         Host.NewScene();
-        ControllerGuideStage stage = ToControl(Heroes);
+        ControllerGuideStage stage = ToControl();
         FightMgr fight = FightMgr.Instance;
         Assert.False(GameMode.isActionPlay);
-        Assert.Equal("A", fight.activeWarrior.name);
+        Assert.Equal("Guan Yu", fight.activeWarrior.name);
         Assert.Equal(Vector3.zero, fight.activeWarrior.transform.position);
         Assert.False(fight.listSelfWarriorTeam[1].gameObject.activeSelf);
 
@@ -41,7 +28,7 @@ public class GuideTests
 
         stage.OnTrigger1Finished();
         Warrior hero = fight.activeWarrior;
-        Assert.Equal("B", hero.name);
+        Assert.Equal("Zhang Fei", hero.name);
         Assert.Equal(new Vector3(3, 0, 0), hero.transform.position);
         Assert.True(PveFightBottomPanel.instance.DodgeBtn.locked);
 
@@ -56,19 +43,12 @@ public class GuideTests
     public void FewerThanTwoHeroesStopsTheStage()
     {
         Host.NewScene();
-        TextWriter console = Console.Out;
-        var log = new StringWriter();
-        Console.SetOut(log);
-        try
+        string log = Host.Capture(() =>
         {
-            GuideJob.Setup(Input("{ \"entry\": 101, \"name\": \"A\" }"));
+            GuideJob.Setup(Host.Read("guide-one-hero.json"));
             Engine.Run(120);
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        Assert.Contains("[error] GuideJsonData is Error", log.ToString());
+        });
+        Assert.Contains("[error] GuideJsonData is Error", log);
         Assert.Empty(FightMgr.Instance.listSelfWarriorTeam);
         Assert.Null(FightMgr.Instance.activeWarrior);
         Assert.False(UIUtility.IsPanelShown("GuideStageFightPanel"));
@@ -78,7 +58,7 @@ public class GuideTests
     public void SecondSwitchIsRefusedWhileOneIsLoading()
     {
         Host.NewScene();
-        ControllerGuideStage stage = ToControl(Heroes);
+        ControllerGuideStage stage = ToControl();
         WarriorCard a = stage.attendingWarriors[0], b = stage.attendingWarriors[1];
 
         Assert.True(stage.SwitchNextWarrior(b));

@@ -1,4 +1,3 @@
-using LitJson;
 using UnityEngine;
 using Xunit;
 
@@ -7,8 +6,8 @@ public class HudTests
     static HudScene Loaded()
     {
         Host.NewScene();
-        HudScene s = HudJob.Setup(JsonMapper.ToObject("{\"gameCamera\": [0, 2, -10], \"unit\": [0, 0, 0]}"));
-        Engine.RunUntil(() => s.panel != null, 10);
+        HudScene s = HudJob.Setup(Host.Read("hud.json"));
+        HudJob.LoadPanel(s);
         return s;
     }
 

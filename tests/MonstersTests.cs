@@ -12,11 +12,6 @@ public class MonstersTests
         return JsonMapper.ToObject("{'warrior': {'name': 'Hero', 'finalProperty': {'maxHp': 3000, 'damage': 300, 'armor': 10}}, 'warriorAt': [0, 0, 0], 'creatures': [" + creatures + "]}");
     }
 
-    static int LuaCalls(string name, object arg = null)
-    {
-        return LuaSystem.Instance().calls.Count(c => c.name == name && (arg == null || c.args[0] == arg));
-    }
-
     [Fact]
     public void JobStatsFromTemplatesAndDeadSpellAtTheActiveWarrior()
     {
@@ -59,7 +54,7 @@ public class MonstersTests
         Assert.Equal(0f, boss.weakarmor);
         Assert.Equal("Palsy", boss.animator.currentState);
         boss.weakarmor = -5f;
-        Assert.Equal(2, LuaCalls("GLOnWeakBegin"));
+        Assert.Equal(2, Host.LuaCalls("GLOnWeakBegin").Count());
         boss.weakarmor = 300f;
         Assert.True(boss.isWeak);
         boss.weakarmor = 301f;
@@ -107,6 +102,6 @@ public class MonstersTests
         Engine.Run(80);
         Assert.False(bomb == null);
         Assert.True(MonstersJob.Until(() => bomb == null, 1));
-        Assert.Equal(1, LuaCalls("OnGameUnitDead", bomb));
+        Assert.Single(Host.LuaCalls("OnGameUnitDead", bomb));
     }
 }

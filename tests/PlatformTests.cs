@@ -1,6 +1,4 @@
-using System;
 using System.Linq;
-using LitJson;
 using UnityEngine;
 using Xunit;
 
@@ -31,9 +29,9 @@ public class PlatformTests
         using var s = Android();
         Assert.Equal("com.calladex.game", PlatformUtils.GetBundleId());
         AndroidUtils.instance.bundleId = "b2";
-        Engine.RunUntil(() => Time.realtimeSinceStartup > 29f, 2000);
+        PlatformJob.PassCache(29f);
         Assert.Equal("com.calladex.game", PlatformUtils.GetBundleId());
-        Engine.RunUntil(() => Time.realtimeSinceStartup > 31f, 2000);
+        PlatformJob.PassCache(2f);
         Assert.Equal("b2", PlatformUtils.GetBundleId());
     }
 
@@ -52,6 +50,7 @@ public class PlatformTests
     public void AccountUrlParamIsEscapedAndTakesTheNormalAccount()
     {
         using var s = Android();
+        Assert.Equal("", PlatformUtils.GetServerConfig("NoSuchName", "k", "v"));
         PlatformUtils.SetOldAccountInfo("oldrolename", "Li & Lei");
         PlatformUtils.SetOldAccountInfo("oldsid", "7");
         Assert.Equal("account=qk_10086&token=t%2bk%2f1%3d&serverToken=srv-42&oldaccount=&oldsid=7&oldrolename=Li+%26+Lei", PlatformUtils.GetAccountUrlParam());
@@ -59,12 +58,5 @@ public class PlatformTests
         Assert.StartsWith("account=tester+one&token=t%2bk%2f1%3d&serverToken=Normal&", PlatformUtils.GetAccountUrlParam());
         s.login.AccountInput = null;
         Assert.StartsWith("account=hero%40mail&", PlatformUtils.GetAccountUrlParam());
-    }
-
-    [Fact]
-    public void UnknownServerConfigNameIsEmpty()
-    {
-        using var s = Android();
-        Assert.Equal("", PlatformUtils.GetServerConfig("NoSuchName", "k", "v"));
     }
 }

@@ -1,6 +1,4 @@
-using System;
 using System.Linq;
-using LitJson;
 using UnityEngine;
 using Xunit;
 
@@ -18,7 +16,7 @@ public class Pvp3Tests
 
     static object[] FinishState()
     {
-        return LuaSystem.Instance().calls.Single(c => c.name == "SetPvPFinishState").args;
+        return Host.LuaCalls("SetPvPFinishState").Single().args;
     }
 
     [Fact]

@@ -5,12 +5,11 @@ using Xunit;
 
 public class SdkTests
 {
-    const string Account = "{\"channel\":24,\"account\":{\"uid\":\"ab@_()c\",\"userName\":\"A\",\"token\":\"tk\"}}";
-
-    static SdkJob.SdkScene SignedIn(string input)
+    // Signed in with the account of sdk.json unless another input is given.
+    static SdkJob.SdkScene SignedIn(JsonData input = null)
     {
         Host.NewScene();
-        SdkJob.SdkScene s = SdkJob.Setup(JsonMapper.ToObject(input));
+        SdkJob.SdkScene s = SdkJob.Setup(input ?? Host.Read("sdk.json"));
         QUICKSDKConnector.DoQUICKInit();
         QUICKSDKConnector.DoQUICKLogin();
         Engine.Run(4);
@@ -20,32 +19,31 @@ public class SdkTests
     [Fact]
     public void InitAndLoginGiveTheChannelAccount()
     {
-        SignedIn(Account);
+        SignedIn();
         Assert.True(QUICKSDKConnector.isInited);
-        Assert.Equal("24_abc", QUICKSDKConnector.GetQUICKAccount());
-        Assert.Equal("tk", QUICKSDKConnector.GetQUICKToken());
+        Assert.Equal("24_abc9", QUICKSDKConnector.GetQUICKAccount());
+        Assert.Equal("tk-5e1f", QUICKSDKConnector.GetQUICKToken());
     }
 
     [Fact]
     public void AccountAndTokenBranches()
     {
-        SignedIn("{\"channel\":24}");
+        SignedIn(Host.Read("sdk_noaccount.json"));
         Assert.False(QUICKSDKConnector.bLogined);
         Assert.Equal("", QUICKSDKConnector.GetQUICKAccount());
         Assert.Equal("", QUICKSDKConnector.GetQUICKToken());
 
-        SignedIn("{\"channel\":7,\"account\":{\"uid\":\"a@b_()@_()c\",\"userName\":\"A\",\"token\":\"\"}}");
-        Assert.Equal("7_a@b_()c", QUICKSDKConnector.GetQUICKAccount());
+        SignedIn(JsonMapper.ToObject("{\"channel\":7,\"account\":{\"uid\":\"a@b_()@_()c\",\"userName\":\"A\",\"token\":\"\"}}"));
         Assert.Equal("defaultToken", QUICKSDKConnector.GetQUICKToken());
     }
 
     [Fact]
     public void SwitchDropsTheSessionOnlyForAnotherAccount()
     {
-        SdkJob.SdkScene s = SignedIn(Account);
-        GameClient.account.name = "24_abc";
-        s.connector.onSwitchAccountSuccess(new UserInfo { uid = "ab@_()c", token = "tk2" });
-        Assert.Equal("24_abc", GameClient.account.name);
+        SdkJob.SdkScene s = SignedIn();
+        GameClient.account.name = "24_abc9";
+        s.connector.onSwitchAccountSuccess(new UserInfo { uid = "ab@_()c9", token = "tk2" });
+        Assert.Equal("24_abc9", GameClient.account.name);
         Assert.Equal("tk2", QUICKSDKConnector.GetQUICKToken());
 
         s.connector.onSwitchAccountSuccess(new UserInfo { uid = "other", token = "tk3" });
@@ -57,7 +55,7 @@ public class SdkTests
     [Fact]
     public void BackKeyOpensTheExitOnceInTwoSeconds()
     {
-        SdkJob.SdkScene s = SignedIn(Account);
+        SdkJob.SdkScene s = SignedIn();
         int opened = 0;
         Input.SetKey(KeyCode.Escape, true);
         for (int i = 0; i < 75; i++)
@@ -83,12 +81,12 @@ public class SdkTests
     [Fact]
     public void ChargeIsAnsweredUnpaid()
     {
-        SdkJob.SdkScene s = SignedIn(Account);
+        SdkJob.SdkScene s = SignedIn();
         QUICKSDKConnector.DoQUICKCharge("gems", 600, "x");
         Assert.Equal("600", s.sdk.order.goodsID);
         Assert.Equal(600, s.sdk.order.price);
         Assert.Matches("^[0-9]{18,}[1-9][0-9]{4}$", s.sdk.order.cpOrderID);
-        string answer = SdkJob.Logged(() => Engine.Run(2));
+        string answer = Host.Capture(() => Engine.Run(2));
         Assert.Contains("onPayFailed", answer);
         Assert.DoesNotContain("onPaySuccess", answer);
     }

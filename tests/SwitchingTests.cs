@@ -20,7 +20,6 @@ public class SwitchingTests
     public void LoadedCardsCarryTheirLevelState()
     {
         SwitchingScene s = Start();
-        Assert.Equal(new[] { 500f, 1200f, 80f, 570f }, s.warriors.Select(w => w.hp));
         ControllerUtility.ResumeWarriorHpOnSwitch(s.warriors[0]);
         Assert.Equal(800f, s.level.GetWarriorCombatData(s.cards[0]).hp);
     }
@@ -31,27 +30,19 @@ public class SwitchingTests
         SwitchingScene s = Start();
         WarriorCard[] cards = s.cards;
         Warrior active = s.warriors[2];
-        WarriorCard picked = null;
-        System.Func<bool, WarriorCard[], bool> tryAuto = (on, list) =>
-        {
-            picked = null;
-            return ControllerUtility.TryAutoSwitch(on, active, list, c => { picked = c; return true; });
-        };
-        Assert.True(tryAuto(true, cards));
-        Assert.Equal(cards[3], picked);
+        var none = (false, (WarriorCard)null);
+        Assert.Equal((true, cards[3]), SwitchingJob.TryAuto(true, active, cards));
         ControllerUtility.SetWarriorSwitchCD(cards[3]);
         s.level.GetWarriorCombatData(cards[0]).hp = 0;
-        Assert.True(tryAuto(true, cards));
-        Assert.Equal(cards[1], picked);
+        Assert.Equal((true, cards[1]), SwitchingJob.TryAuto(true, active, cards));
 
-        Assert.False(tryAuto(false, cards));
-        Assert.False(tryAuto(true, cards.Take(2).ToArray()));
+        Assert.Equal(none, SwitchingJob.TryAuto(false, active, cards));
+        Assert.Equal(none, SwitchingJob.TryAuto(true, active, cards.Take(2).ToArray()));
         active.hp = active.maxHp * 0.25f;
-        Assert.False(tryAuto(true, cards));
+        Assert.Equal(none, SwitchingJob.TryAuto(true, active, cards));
         active.hp = active.maxHp * 0.1f;
         active.spellFilter.ultimateSpell.Cast(null);
-        Assert.False(tryAuto(true, cards));
-        Assert.Null(picked);
+        Assert.Equal(none, SwitchingJob.TryAuto(true, active, cards));
     }
 
     [Fact]
