@@ -122,6 +122,7 @@ public static class ArenaJob
         {
             Host.Print("  " + call);
         }
-        Host.Print($"tournament: result {s.level.hasResult}, isWinner {s.level.isWinner}, combatTime {s.level.combatTime:0.0}, ended {s.level.ended}; panels open: {string.Join(", ", UIUtility.OpenPanels)}");
+        Host.Capture(() => UnityEngine.Object.DestroyImmediate(c.gameObject)); // the scene closes
+        Host.Print($"tournament: result {s.level.hasResult}, isWinner {s.level.isWinner}, combatTime {s.level.combatTime:0.0}, ended {s.level.ended}; panels open: {string.Join(", ", UIUtility.OpenPanels.DefaultIfEmpty("none"))}");
     }
 }

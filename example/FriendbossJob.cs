@@ -74,7 +74,7 @@ public static class FriendbossJob
                 seen[i] = w;
                 spawned[w.name] = Time.time;
             }
-            foreach (Warrior w in seen.Where(w => w != null && w.curNormalSpells.current == w.spellFilter.prologueSpell))
+            foreach (Warrior w in seen.Where(w => w != null && w.spellFilter.prologueSpell != null && w.curNormalSpells.current == w.spellFilter.prologueSpell))
             {
                 if (shown.Add("prologue " + w.name))
                     Host.Print(string.Format("{0} {1} casts its prologue spell {2}", t, w.name, w.spellFilter.prologueSpell.spellId));

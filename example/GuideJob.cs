@@ -86,6 +86,11 @@ public static class GuideJob
 
         Engine.RunUntil(() => stage.firstCreature != null && stage.boss != null, 60);
         Creature first = stage.firstCreature, boss = stage.boss;
+        if (first == null)
+        {
+            Host.Print("stage stopped: no first creature (objective priority 0) came within 60 frames");
+            return;
+        }
         Host.Print("== first creature " + first.name + " priority " + first.GetComponent<AutoObjective>().priority + "; boss " + boss.name + " priority " + boss.GetComponent<AutoObjective>().priority + " (loader " + stage.bossLoader.autoObjectivePri + "), IsBoss " + boss.IsBoss + ", agro radius " + boss.GetComponent<NormalCreatureAI>().agroRadius);
 
         stage.OnTrigger1Finished();

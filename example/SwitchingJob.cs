@@ -60,27 +60,28 @@ public static class SwitchingJob
             WarriorFinalProperty p = cards[i].finalProperty;
             Host.Print($"  {i} {w[i].name}: hp {w[i].hp:0}/{w[i].maxHp:0}, rage {data(i).ragePoint}; card: cooldown {p.cooldown}, hpRechange {p.hpRechange}, ragePoint {p.ragePoint}");
         }
-        Warrior liu = w[2];
+        Warrior active = w[w.Length - 2];
+        WarriorCard switchedOut = cards[cards.Length - 1];
         Action<string, bool, WarriorCard[]> tryAuto = (what, on, list) =>
         {
-            var (r, picked) = TryAuto(on, liu, list);
+            var (r, picked) = TryAuto(on, active, list);
             Host.Print($"  {what}: {r}, picked {picked?.name ?? "nothing"}");
         };
-        Host.Print($"TryAutoSwitch, active {liu.name} (index 2):");
-        ControllerUtility.SetWarriorSwitchCD(cards[3]);
-        Host.Print($"  ({cards[3].name} switched out just now: switch cooldown {ControllerUtility.GetWarriorSwitchCD(cards[3]):0.0}s)");
-        tryAuto($"{liu.name} at {liu.hp / liu.maxHp * 100:0}% hp", true, cards);
+        Host.Print($"TryAutoSwitch, active {active.name} (index {w.Length - 2}):");
+        ControllerUtility.SetWarriorSwitchCD(switchedOut);
+        Host.Print($"  ({switchedOut.name} switched out just now: switch cooldown {ControllerUtility.GetWarriorSwitchCD(switchedOut):0.0}s)");
+        tryAuto($"{active.name} at {active.hp / active.maxHp * 100:0}% hp", true, cards);
         float keep = data(0).hp;
         data(0).hp = 0;
         tryAuto($"{cards[0].name} with no hp left", true, cards);
         data(0).hp = keep;
-        liu.hp = liu.maxHp * 0.3f;
-        tryAuto($"{liu.name} at 30% hp", true, cards);
-        liu.hp = liu.maxHp * 0.1f;
+        active.hp = active.maxHp * 0.3f;
+        tryAuto($"{active.name} at 30% hp", true, cards);
+        active.hp = active.maxHp * 0.1f;
         tryAuto("switching off", false, cards);
-        tryAuto($"{liu.name}'s card not in the list", true, cards.Where(c => c != liu.warriorCard).ToArray());
-        liu.spellFilter.ultimateSpell.Cast(null);
-        tryAuto($"{liu.name} in ultimate speed ({liu.inUltimateSpeed})", true, cards);
+        tryAuto($"{active.name}'s card not in the list", true, cards.Where(c => c != active.warriorCard).ToArray());
+        active.spellFilter.ultimateSpell.Cast(null);
+        tryAuto($"{active.name} in ultimate speed ({active.inUltimateSpeed})", true, cards);
 
         Host.Print("switch cooldown (10 - 0.004 x cooldown, less the time since SetWarriorSwitchCD):");
         foreach (WarriorCard c in cards)
@@ -97,19 +98,19 @@ public static class SwitchingJob
         ControllerUtility.ResumeWarriorHpOnSwitch(w[0]);
         Host.Print($"ResumeWarriorHpOnSwitch {w[0].name}: {before:0} -> {w[0].hp:0}");
 
-        liu.hp = 0;
-        Host.Print($"{liu.name} falls (hp 0, dead {liu.isDead})");
+        active.hp = 0;
+        Host.Print($"{active.name} falls (hp 0, dead {active.isDead})");
         float k = Host.F(input["resumeCoefficient"]);
         Carry($"ResumeWarriorHpOnEnterNextLevel(coefficient {k}):", s, true, i => $"hp {w[i].hp:0}/{w[i].maxHp:0}", () => ControllerUtility.ResumeWarriorHpOnEnterNextLevel(w, cards, k));
         Carry("AddRagePointOnEnterNextLevel:", s, false, i => $"rage {data(i).ragePoint}", () => ControllerUtility.AddRagePointOnEnterNextLevel(w, cards));
 
         Host.Print($"UpdateTargetMarking, active {w[0].name}:");
         GameUnit marked = null;
-        foreach (Warrior target in new[] { w[1], w[3] })
+        foreach (Warrior target in new[] { w[1], w[w.Length - 1] })
         {
             w[0].GetWarriorController().target = target;
             marked = ControllerUtility.UpdateTargetMarking(w[0], marked);
-            Host.Print($"  target {target.name}: returns {marked.name}; " + string.Join(", ", w.Select(x => x.name + " " + (x.GetComponent<PPEffectTarget>()?.effectType.ToString() ?? "-"))));
+            Host.Print($"  target {target.name}: returns {marked?.name ?? "nothing"}; " + string.Join(", ", w.Select(x => x.name + " " + (x.GetComponent<PPEffectTarget>()?.effectType.ToString() ?? "-"))));
         }
     }
 
