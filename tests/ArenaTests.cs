@@ -32,6 +32,9 @@ public class ArenaTests
         Assert.True((bool)r[0]);
         Assert.False((bool)r[5]);
         Assert.True(s.level.hasResult && s.level.isWinner && s.level.ended);
+        // The scene closes: its panels go.
+        UnityEngine.Object.DestroyImmediate(s.controller.gameObject);
+        Assert.Empty(UIUtility.OpenPanels);
     }
 
     [Fact]
@@ -72,6 +75,21 @@ public class ArenaTests
         Assert.True(warriors[0].isFarAway && !warriors[2].isFarAway);
         // The one switched out is on switch cooldown.
         Assert.False(c.SwitchEnemyWarrior(cards[0]));
+    }
+
+    // Slot 0 below half its hp brings in the next bench fighter (80 % of rolls; the seeded roll switches), once a slot.
+    [Fact]
+    public void EnemyBelowHalfHpIsSwitchedOut()
+    {
+        ControllerPvP c = Start().controller;
+        Warrior[] warriors = c.enemyWarriors.ToArray();
+        warriors[0].hp = warriors[0].maxHp * 0.55f;
+        Engine.Step();
+        Assert.Same(warriors[0], c.enemyWarriors[0]);
+        warriors[0].hp = warriors[0].maxHp * 0.45f;
+        Engine.Step();
+        Assert.Equal(new[] { warriors[1], warriors[0], warriors[2] }, c.enemyWarriors);
+        Assert.True(warriors[0].isFarAway);
     }
 
     [Fact]

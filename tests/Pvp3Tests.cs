@@ -19,10 +19,13 @@ public class Pvp3Tests
         return Host.LuaCalls("SetPvPFinishState").Single().args;
     }
 
-    [Fact]
-    public void Pvp3FightsToAWinAndReportsIt()
+    // The job of each controller: pvp3 (false) and pvp4 (true).
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void FightsToAWinAndReportsIt(bool pvp4)
     {
-        Pvp3Scene s = Fight("pvp3.json", false);
+        Pvp3Scene s = Fight("pvp3.json", pvp4);
         Engine.RunUntil(() => !s.controller.enabled, 1500);
         Assert.True(s.enemies.All(w => w.isDead));
         Assert.Equal(new object[] { true, new[] { 101, 102, 103 } }, FinishState().Take(2));
@@ -30,14 +33,20 @@ public class Pvp3Tests
         Assert.True(s.level.hasResult && s.level.isWinner && s.level.ended);
     }
 
-    [Fact]
-    public void Pvp4RunsOutOfTimeAsALoss()
+    // An enemy wipe-out wins, a self wipe-out loses, the clock's end is a drawn loss; in both controllers.
+    [Theory]
+    [InlineData("pvp3.json", true, false)]
+    [InlineData("pvp3-loss.json", false, false)]
+    [InlineData("pvp3-timeout.json", false, true)]
+    public void FinishRuleInBothControllers(string file, bool isWinner, bool drawn)
     {
-        Pvp3Scene s = Fight("pvp3-timeout.json", true);
-        Engine.RunUntil(() => !s.controller.enabled, 1500);
-        Assert.False((bool)FinishState()[0]);
-        Assert.True((bool)FinishState()[5]);
-        Assert.True(s.level.ended && !s.level.isWinner && s.level.paused);
+        foreach (bool pvp4 in new[] { false, true })
+        {
+            Pvp3Scene s = Fight(file, pvp4);
+            Engine.RunUntil(() => !s.controller.enabled, 1500);
+            Assert.Equal(new[] { isWinner, drawn }, new[] { (bool)FinishState()[0], (bool)FinishState()[5] });
+            Assert.True(s.level.ended && s.level.isWinner == isWinner && s.level.paused != isWinner);
+        }
     }
 
     // Every fighter takes the first living foe in slot order and the team mirrored from it.

@@ -16,12 +16,12 @@ public class SwitchingTests
         return HudFloatingText.Instance.texts.Select(t => t.target.Replace("hud of ", "") + " " + t.text).ToArray();
     }
 
+    // The active fighter at 10 % hp switches to the card after its own.
     [Fact]
-    public void LoadedCardsCarryTheirLevelState()
+    public void LoadedTeamAutoSwitchesToTheNextFighter()
     {
         SwitchingScene s = Start();
-        ControllerUtility.ResumeWarriorHpOnSwitch(s.warriors[0]);
-        Assert.Equal(800f, s.level.GetWarriorCombatData(s.cards[0]).hp);
+        Assert.Equal((true, s.cards[3]), SwitchingJob.TryAuto(true, s.warriors[2], s.cards));
     }
 
     [Fact]
@@ -31,7 +31,6 @@ public class SwitchingTests
         WarriorCard[] cards = s.cards;
         Warrior active = s.warriors[2];
         var none = (false, (WarriorCard)null);
-        Assert.Equal((true, cards[3]), SwitchingJob.TryAuto(true, active, cards));
         ControllerUtility.SetWarriorSwitchCD(cards[3]);
         s.level.GetWarriorCombatData(cards[0]).hp = 0;
         Assert.Equal((true, cards[1]), SwitchingJob.TryAuto(true, active, cards));
@@ -57,9 +56,12 @@ public class SwitchingTests
     }
 
     [Fact]
-    public void EnteringTheNextLevelHealsAndAddsRageWithinLimits()
+    public void LevelStateCarriesOnSwitchAndIntoTheNextLevel()
     {
         SwitchingScene s = Start();
+        // A fighter switched in gets 30 x its hpRechange back.
+        ControllerUtility.ResumeWarriorHpOnSwitch(s.warriors[2]);
+        Assert.Equal(320f, s.level.GetWarriorCombatData(s.cards[2]).hp);
         s.warriors[2].hp = 0;
         ControllerUtility.ResumeWarriorHpOnEnterNextLevel(s.warriors, s.cards, 20);
         Engine.Run(2);
