@@ -115,10 +115,6 @@ public class FightMgr
     // One step of the fight, called by the controller at the end of its Update.
     public void Run()
     {
-        if (!pause && leftSecs > 0)
-        {
-            leftSecs = Mathf.Max(0, leftSecs - Time.deltaTime);
-        }
         List<int> gone = null;
         foreach (KeyValuePair<int, GameUnit> pair in units)
         {

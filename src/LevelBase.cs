@@ -7,20 +7,8 @@ public class LevelBase
 
     public bool IsStart = true;
 
-    private float startTime;
     private float stopTime = -1f;
     private Dictionary<WarriorCard, GameUnitCombatData> warriorCombatData = new Dictionary<WarriorCard, GameUnitCombatData>();
-
-    public LevelBase()
-    {
-        startTime = Time.time;
-    }
-
-    // Seconds on the level clock; frozen by StopCalcTime.
-    public float levelTime
-    {
-        get { return (stopTime >= 0f ? stopTime : Time.time) - startTime; }
-    }
 
     public static bool IsMultiPlayerLevel()
     {

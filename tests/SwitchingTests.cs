@@ -53,7 +53,7 @@ public class SwitchingTests
         foreach (WarriorCard c in s.cards)
             ControllerUtility.SetWarriorSwitchCD(c);
         Engine.Run(90);
-        Assert.Equal(new[] { 5f, 3f, 7f, 0f }, s.cards.Select(c => Mathf.Round(ControllerUtility.GetWarriorSwitchCD(c) * 10f) / 10f));
+        Assert.Equal(new[] { 5f, 3f, 7f, 0f }, s.cards.Select(c => Mathf.RoundToInt(ControllerUtility.GetWarriorSwitchCD(c) * 10f) / 10f));
     }
 
     [Fact]

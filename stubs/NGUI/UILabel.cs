@@ -14,8 +14,8 @@ public class UILabel : UIWidget
     [SerializeField] protected Overflow mOverflow = Overflow.ShrinkContent;
 
     public virtual string text { get => mText; set { mText = value ?? string.Empty; ProcessText(); } }
-    public Overflow overflowMethod { get => mOverflow; set { mOverflow = value; ProcessText(); } }
-    public override int width { get => mWidth; set { mWidth = value; ProcessText(); } }
+    public Overflow overflowMethod { set { mOverflow = value; ProcessText(); } }
+    public override int width { set { mWidth = value; ProcessText(); } }
 
     // ASCII chars are fontSize/2 wide, others (CJK) fontSize; lines are fontSize high.
     // Wraps before a char that would pass maxWidth; maxWidth <= 0 wraps only at '\n'.

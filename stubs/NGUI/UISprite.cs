@@ -1,5 +1,4 @@
-// Stand-in for NGUI's UISprite: a widget that only holds its sprite name.
+// Stand-in for NGUI's UISprite: a plain widget.
 public class UISprite : UIWidget
 {
-    public string spriteName;
 }

@@ -21,7 +21,6 @@ public static class Application
     public static RuntimePlatform platform { get; set; }
     public static bool isEditor { get; set; }
     public static bool quitRequested { get; set; }
-    public static string lastOpenedURL { get; set; }
 
     static Application()
     {
@@ -30,7 +29,10 @@ public static class Application
 
     public static string persistentDataPath => RunFolder("persistent");
 
-    public static void OpenURL(string url) => lastOpenedURL = url;
+    // nothing to open here
+    public static void OpenURL(string url)
+    {
+    }
 
     public static void Quit() => quitRequested = true;
 
@@ -49,7 +51,6 @@ public static class Application
         platform = RuntimePlatform.WindowsPlayer;
         isEditor = false;
         quitRequested = false;
-        lastOpenedURL = null;
     }
 }
 

@@ -7,20 +7,11 @@ public sealed class Camera : Behaviour
     public float nearClipPlane = 0.3f;
     public float orthographicSize = 5f;
     public bool orthographic;
-    float fixedAspect;
 
     // the Unity 4 name
-    public bool isOrthoGraphic
-    {
-        get { return orthographic; }
-        set { orthographic = value; }
-    }
+    public bool isOrthoGraphic => orthographic;
 
-    public float aspect
-    {
-        get { return fixedAspect > 0f ? fixedAspect : (float)Screen.width / Screen.height; }
-        set { fixedAspect = value; }
-    }
+    public float aspect => (float)Screen.width / Screen.height;
 
     public int pixelWidth => Screen.width;
     public int pixelHeight => Screen.height;

@@ -199,7 +199,7 @@ public static class Engine
         Type t;
         if (types.TryGetValue(name, out t))
             return t;
-        foreach (var prefix in new[] { "", "UnityEngine.", "quicksdk." })
+        foreach (var prefix in new[] { "", "UnityEngine." })
             foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
                 if (t == null)
                     t = a.GetType(prefix + name);
@@ -340,9 +340,7 @@ public sealed class Coroutine : YieldInstruction
         }
         frame = Time.frameCount;
         wait = routine.Current;
-        if (wait is IEnumerator)
-            wait = owner.StartCoroutine((IEnumerator)wait);
-        else if (wait is WaitForSeconds)
+        if (wait is WaitForSeconds)
             until = Time.t + ((WaitForSeconds)wait).seconds;
     }
 
@@ -350,12 +348,8 @@ public sealed class Coroutine : YieldInstruction
     {
         if (Time.frameCount <= frame)
             return false;
-        if (wait is Coroutine)
-            return ((Coroutine)wait).done;
         if (wait is WaitForSeconds)
             return Time.t >= until;
-        if (wait is WWW)
-            return ((WWW)wait).isDone;
         return true;
     }
 }

@@ -22,8 +22,6 @@ public struct Vector2
     public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
     public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
     public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
-
-    public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
 }
 
 public struct Vector3
@@ -131,7 +129,6 @@ public struct Quaternion
             }
             return new Vector3(Deg(ex), Deg(ey), Deg(ez));
         }
-        set { this = Euler(value); }
     }
 
     static float Deg(double rad)
@@ -225,7 +222,6 @@ public static class Mathf
     public static float Tan(float f) => (float)Math.Tan(f);
     public static int FloorToInt(float f) => (int)Math.Floor(f);
     public static int CeilToInt(float f) => (int)Math.Ceiling(f);
-    public static float Round(float f) => (float)Math.Round(f);
     public static int RoundToInt(float f) => (int)Math.Round(f);
 }
 

@@ -33,19 +33,11 @@ public class Transform : Component, IEnumerable
         set { localRotation = Quaternion.Euler(value); }
     }
 
-    public Vector3 forward
-    {
-        get { return rotation * Vector3.forward; }
-        set { rotation = Quaternion.LookRotation(value); }
-    }
+    public Vector3 forward => rotation * Vector3.forward;
 
     public Vector3 right => rotation * Vector3.right;
 
-    public Transform parent
-    {
-        get { return parentT; }
-        set { SetParent(value, true); }
-    }
+    public Transform parent => parentT;
 
     public int childCount => children.Count;
 
