@@ -30,12 +30,11 @@ public class Pvp3Tests
         Assert.True(s.enemies.All(w => w.isDead));
         Assert.Equal(new object[] { true, new[] { 101, 102, 103 } }, FinishState().Take(2));
         Assert.False((bool)FinishState()[5]);
-        Assert.True(s.level.hasResult && s.level.isWinner && s.level.ended);
+        Assert.True(s.level.hasResult && s.level.isWinner && s.level.ended && !s.level.paused);
     }
 
-    // An enemy wipe-out wins, a self wipe-out loses, the clock's end is a drawn loss; in both controllers.
+    // A self wipe-out loses, the clock's end is a drawn loss, in both controllers (the enemy wipe-out's win is the job test above).
     [Theory]
-    [InlineData("pvp3.json", true, false)]
     [InlineData("pvp3-loss.json", false, false)]
     [InlineData("pvp3-timeout.json", false, true)]
     public void FinishRuleInBothControllers(string file, bool isWinner, bool drawn)
