@@ -34,9 +34,12 @@ public static class GuideJob
         stage.warriorNextSpawnPoint = Host.Point("NextSpawnPoint", Host.Vec(input["nextSpawnPoint"]));
         stage.teleporter = Host.Point("Teleporter", Host.Vec(input["teleporter"])).gameObject.AddComponent<Teleporter>();
         stage.bossLoader = bossLoader;
-        var trigger = go.AddComponent<TriggerOnLevelStart>();
-        trigger.delayDoAction = Host.F(input["delayDoAction"]);
-        trigger.actionTime = Host.F(input["actionTime"]);
+        if (input.Keys.Contains("delayDoAction")) // a stage with no opening action has no start trigger
+        {
+            var trigger = go.AddComponent<TriggerOnLevelStart>();
+            trigger.delayDoAction = Host.F(input["delayDoAction"]);
+            trigger.actionTime = Host.F(input["actionTime"]);
+        }
         go.SetActive(true);
         return stage;
     }

@@ -101,12 +101,12 @@ public class BowDragScrollView : MonoBehaviour
             }
             else if (horizontal4DragOnly)
             {
-                _enableDrag = Mathf.Abs(e.lastDragingOffset.x) != 0f;
+                _enableDrag = Mathf.Abs(e.lastDragingOffset.x) > Mathf.Abs(e.lastDragingOffset.y);
                 __checkFlag = false;
             }
             else if (vertical4DragOnly)
             {
-                _enableDrag = Mathf.Abs(e.lastDragingOffset.y) != 0f;
+                _enableDrag = Mathf.Abs(e.lastDragingOffset.y) > Mathf.Abs(e.lastDragingOffset.x);
                 __checkFlag = false;
             }
             else

@@ -159,10 +159,14 @@ public class BowScrollView : MonoBehaviour
         // items the other way.
         wsOffset.x = (wsOffset.x * -rotateSpeed);
 
-        // Caps forward rotation per frame below one slot so an item cannot skip a recycle check.
+        // Caps rotation per frame, either way, below one slot so an item cannot skip a recycle check.
         if (wsOffset.x > perAngle)
         {
             wsOffset.x = perAngle * 0.9f;
+        }
+        else if (wsOffset.x < -perAngle)
+        {
+            wsOffset.x = -perAngle * 0.9f;
         }
 
         if (resetFlag)

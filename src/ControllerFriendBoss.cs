@@ -114,9 +114,8 @@ public class ControllerFriendBoss : MonoBehaviour
 			StartCoroutine(NotifyEndLevel(false, Mathf.Max(0f, bossStartHp - boss.hp)));
 		}
 		
-		// This runs even when the loss branch above has just fired, so a frame where both sides
-		// fall starts a second end coroutine.
-		if(boss.isDead)
+		// A frame where both sides fall ends in the loss above only.
+		else if(boss.isDead)
 		{			
 			foreach(var slot in selfWarriors)
 			{

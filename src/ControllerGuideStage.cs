@@ -179,8 +179,9 @@ public class ControllerGuideStage : MonoBehaviour {
 			}
 	
 		}
-		// Assumes the hero at index 0 has finished loading by now; if it has not, this call
-		// returns false and control is not handed over.
+		// With no opening action the hero at index 0 may still be loading; control waits for it.
+		while (FightMgr.Instance.listSelfWarriorTeam [0] == null)
+			yield return null;
 		SwitchWarrior (FightMgr.Instance.listSelfWarriorTeam [0]);
 		FightMgr.Instance.listSelfWarriorTeam[0].isControlled = true;
 

@@ -232,6 +232,7 @@ public static class ControllerUtility
 					if (!state.isDragging)
 					{
 						UnityEngine.Object.Destroy(go);
+						state.dragEffectLoading = false;
 					}
 					else
 					{

@@ -15,6 +15,7 @@ public class Creature : GameUnit
     public CreatureTemplate templateData = null;
     [System.NonSerialized, HideInInspector]
     public CreatureCombatPropTemplate combatPropTemplate = null;
+    private int combatPropTemplateId;
     public int bossPriority;
     /// <summary>
     /// AI组件
@@ -82,10 +83,11 @@ public class Creature : GameUnit
 
     protected override void ResetCombatProperties()
     {
-        // The template is looked up only once and then cached. A failed lookup is logged and falls
-        // through to the base defaults.
-        if (combatPropTemplate == null && combatPropId > 0)
+        // The template is looked up once per combat property id and then cached. A failed lookup is
+        // logged and falls through to the base defaults.
+        if ((combatPropTemplate == null || combatPropTemplateId != combatPropId) && combatPropId > 0)
         {
+            combatPropTemplateId = combatPropId;
             try
             {
                 combatPropTemplate = TemplateDict<int, CreatureCombatPropTemplate>.GetTemplate(combatPropId);
@@ -637,8 +639,10 @@ public class CreatureBomb : Creature
     /// <param name="warrior"></param>
     public override void OnEnterTrigger(Warrior warrior)
     {
-        // Unlike the shield path, this path does not check isCalled, so each trigger entry casts
-        // again.
+        // As on the shield path, only the first trigger entry or shield hit sets the bomb off.
+        if (isCalled)
+            return;
+
         isCalled = true;
         if (SpellCast != null)
         {

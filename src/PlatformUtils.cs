@@ -282,6 +282,7 @@ public static class PlatformUtils
         if (!string.IsNullOrEmpty(www.error))
         {
             onResult(string.Empty);
+            www.Dispose();
             yield break;
         }
 
@@ -644,11 +645,13 @@ public static class PlatformUtils
     {
         while (true)
         {
-            WWW www = new WWW(url);
-            while (!www.isDone)
-                yield return null;
-            if (string.IsNullOrEmpty(www.error))
-                break;
+            using (WWW www = new WWW(url))
+            {
+                while (!www.isDone)
+                    yield return null;
+                if (string.IsNullOrEmpty(www.error))
+                    break;
+            }
         }
     }
     public static void AddTalkingLog(string name)

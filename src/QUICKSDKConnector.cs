@@ -52,12 +52,12 @@ public class QUICKSDKConnector : QuickSDKListener
         //Android 返回键
         if (clickTimer != null)
         {
-            // GetKey stays true on every frame the key is held. StartUp(2) below ignores further
-            // presses for 2 seconds, so one press triggers exit only once.
+            // GetKeyDown is true only on the frame the key goes down, so holding the key triggers exit
+            // once, and StartUp(2) below ignores further presses for 2 seconds.
             if (!clickTimer.IsActive() || clickTimer.IsTimeOut())
             {
                 //设置双击2秒内有效
-                if (Input.GetKey(KeyCode.Backspace) || Input.GetKey(KeyCode.Escape))
+                if (Input.GetKeyDown(KeyCode.Backspace) || Input.GetKeyDown(KeyCode.Escape))
                 {
                     clickTimer.StartUp(2);
                     // Channels with their own exit dialog handle confirmation through the SDK, and

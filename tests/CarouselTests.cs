@@ -59,6 +59,16 @@ public class CarouselTests
     }
 
     [Fact]
+    public void AFastDragTurnsLessThanOneSlotAFrameEitherWay()
+    {
+        CarouselScene s = Scene();
+        s.luaTouch.OnPress(true);
+        Drag(s.luaTouch, -0.3f, 0f, 8);
+        Drag(s.luaTouch, 1.2f, 0f, 3);
+        Assert.Equal("1@24.8 2@2.3 3@-20.2 4@-42.8 5@-65.3", Arc(s));
+    }
+
+    [Fact]
     public void ReleaseSnapsTheNearestItemToTheCentreOverTenFrames()
     {
         CarouselScene s = Scene();
@@ -82,6 +92,10 @@ public class CarouselTests
         s.luaDrag.horizontal4DragOnly = true;
         s.luaTouch.OnPress(true);
         Drag(s.luaTouch, 0f, 0.3f, 1);
+        Drag(s.luaTouch, -0.3f, 0f, 1);
+        Assert.Equal(Start, Arc(s));
+        s.luaTouch.OnPress(true);
+        Drag(s.luaTouch, 0.05f, 0.4f, 1);
         Drag(s.luaTouch, -0.3f, 0f, 1);
         Assert.Equal(Start, Arc(s));
         s.luaTouch.OnPress(true);

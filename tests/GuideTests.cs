@@ -40,6 +40,20 @@ public class GuideTests
     }
 
     [Fact]
+    public void WithNoOpeningActionControlWaitsForHeroZeroToLoad()
+    {
+        Host.NewScene();
+        string log = Host.Capture(() =>
+        {
+            GuideJob.Setup(Host.Read("guide-no-trigger.json"));
+            Engine.RunUntil(() => FightMgr.Instance.activeWarrior != null, 200);
+        });
+        Assert.DoesNotContain("[error]", log);
+        Assert.Equal("Guan Yu", FightMgr.Instance.activeWarrior.name);
+        Assert.True(FightMgr.Instance.activeWarrior.isControlled);
+    }
+
+    [Fact]
     public void FewerThanTwoHeroesStopsTheStage()
     {
         Host.NewScene();

@@ -23,6 +23,9 @@ public class MonstersTests
         Assert.Equal(100f, units["Grunt"].maxHp);
         Assert.Equal(float.MaxValue, units["Banner"].hp);
         Assert.Equal(200f, units["Wolf"].hp);
+        ((CreaturePet)units["Wolf"]).InitCreaturePet(2003, 500f, 4, "Icons/pet_wolf");
+        Assert.Equal(9000f, units["Wolf"].maxHp);
+        Assert.Equal(40, units["Wolf"].weakArmorRecover);
 
         hero.GetWarriorController().target = units["Grunt"];
         Assert.True(MonstersJob.Until(() => units["Grunt"].isDead, 5));
@@ -86,17 +89,20 @@ public class MonstersTests
     }
 
     [Fact]
-    public void BombFiresOnceThroughTheShieldAndIsReportedDeadAfterItsDelay()
+    public void BombFiresOnceThroughShieldOrTriggerAndIsReportedDeadAfterItsDelay()
     {
         Host.NewScene();
         var units = MonstersJob.Setup(Input(
-            "{'kind': 'CreatureBomb', 'name': 'Bomb', 'template': 1001, 'combatPropId': 2007, 'at': [2, 0, 0], 'eTeam': 2, 'deaddelay': 3," +
+            "{'kind': 'CreatureBomb', 'name': 'Bomb', 'template': 1001, 'combatPropId': 2007, 'at': [2, 0, 0], 'triggerRadius': 1, 'eTeam': 2, 'deaddelay': 3," +
             " 'SpellCast': {'ratio': 2, 'range': 4}}"));
         Warrior hero = FightMgr.Instance.activeWarrior;
         GameUnit bomb = units["Bomb"];
         bomb.GetDamage(hero, 100f, 0);
         bomb.GetDamage(hero, 100f, 0);
         Assert.Equal(300f, bomb.hp);
+        Assert.Equal(3000f - 115f, hero.hp);
+        hero.transform.position = bomb.transform.position; // then walks into its trigger
+        Engine.Step();
         Assert.Equal(3000f - 115f, hero.hp);
 
         Engine.Run(80);

@@ -53,7 +53,7 @@ public class SdkTests
     }
 
     [Fact]
-    public void BackKeyOpensTheExitOnceInTwoSeconds()
+    public void BackKeyHeldOpensTheExitOnce()
     {
         SdkJob.SdkScene s = SignedIn();
         int opened = 0;
@@ -66,14 +66,15 @@ public class SdkTests
                 opened++;
                 UIUtility.HidePanel("MsgExitGamePanel");
             }
-            if (i == 59)
-                Assert.Equal(1, opened);
         }
-        Assert.Equal(2, opened);
+        Assert.Equal(1, opened);
         Assert.False(Application.quitRequested);
 
+        Input.SetKey(KeyCode.Escape, false);
+        Engine.Step();
         s.sdk.hasExitDialog = true;
-        Engine.Run(60);
+        Input.SetKey(KeyCode.Escape, true);
+        Engine.Run(2);
         Assert.False(UIUtility.IsPanelShown("MsgExitGamePanel"));
         Assert.True(Application.quitRequested);
     }

@@ -6,18 +6,22 @@ namespace UnityEngine;
 public static class Input
 {
     static HashSet<KeyCode> held = new HashSet<KeyCode>();
+    static Dictionary<KeyCode, int> downFrame = new Dictionary<KeyCode, int>();
     static Dictionary<KeyCode, int> upFrame = new Dictionary<KeyCode, int>();
     static Dictionary<string, float> axes = new Dictionary<string, float>();
 
     public static Vector3 mousePosition { get; set; }
 
-    // a release made between frames shows in GetKeyUp during the next frame only
+    // a press or release made between frames shows in GetKeyDown or GetKeyUp during the next frame only
     public static void SetKey(KeyCode key, bool pressed)
     {
         if (pressed == held.Contains(key))
             return;
         if (pressed)
+        {
             held.Add(key);
+            downFrame[key] = Time.frameCount + 1;
+        }
         else
         {
             held.Remove(key);
@@ -28,6 +32,8 @@ public static class Input
     public static void SetAxis(string axisName, float value) => axes[axisName] = value;
 
     public static bool GetKey(KeyCode key) => held.Contains(key);
+
+    public static bool GetKeyDown(KeyCode key) => OnThisFrame(downFrame, key);
 
     public static bool GetKeyUp(KeyCode key) => OnThisFrame(upFrame, key);
 
@@ -48,6 +54,7 @@ public static class Input
     internal static void Clear()
     {
         held.Clear();
+        downFrame.Clear();
         upFrame.Clear();
         axes.Clear();
         mousePosition = Vector3.zero;
