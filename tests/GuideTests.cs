@@ -3,9 +3,9 @@ using Xunit;
 
 public class GuideTests
 {
-    static ControllerGuideStage ToControl()
+    static ControllerGuideStage ToControl(string file = "guide.json")
     {
-        ControllerGuideStage stage = GuideJob.Setup(Host.Read("guide.json"));
+        ControllerGuideStage stage = GuideJob.Setup(Host.Read(file));
         Engine.RunUntil(() => FightMgr.Instance.activeWarrior != null, 200);
         return stage;
     }
@@ -43,11 +43,7 @@ public class GuideTests
     public void WithNoOpeningActionControlWaitsForHeroZeroToLoad()
     {
         Host.NewScene();
-        string log = Host.Capture(() =>
-        {
-            GuideJob.Setup(Host.Read("guide-no-trigger.json"));
-            Engine.RunUntil(() => FightMgr.Instance.activeWarrior != null, 200);
-        });
+        string log = Host.Capture(() => ToControl("guide-no-trigger.json"));
         Assert.DoesNotContain("[error]", log);
         Assert.Equal("Guan Yu", FightMgr.Instance.activeWarrior.name);
         Assert.True(FightMgr.Instance.activeWarrior.isControlled);
