@@ -143,14 +143,14 @@ public class ControllerPvP : MonoBehaviour
 
     }
 
-    public void Spawn(WarriorCard card, int nIndex, List<Warrior> vecWarrior, Transform spawntransofrm, bool bSelf)
+    public void Spawn(WarriorCard card, int nIndex, List<Warrior> vecWarrior, Transform spawnTransform, bool bSelf)
     {
         if (card == null)
         {
             return;
         }
 
-        WarriorLoader.LoadWarriorAsync(card, spawntransofrm.position, spawntransofrm.localRotation, delegate (Warrior warrior)
+        WarriorLoader.LoadWarriorAsync(card, spawnTransform.position, spawnTransform.localRotation, delegate (Warrior warrior)
         {
             warrior.BindCombatData(LevelLoader.Instance.CurLevel.GetWarriorCombatData(card));
             warrior.EnablePassiveSpells();
@@ -215,7 +215,7 @@ public class ControllerPvP : MonoBehaviour
                 warrior.team = 1;
                 FightMgr.Instance.listEnemyWarriorTeam.Add(warrior);
             }
-            var handler = GetWarriorAutoPvpHanlder(warrior);
+            var handler = GetWarriorAutoPvpHandler(warrior);
             if (GameMode.IsHeroJoinSeq)
             {
                 // In sequential join mode, only the first fighter of each side enters the field.
@@ -271,7 +271,7 @@ public class ControllerPvP : MonoBehaviour
             {
                 if (warrior != null && warrior.isDead == false)
                 {
-                    var handler = GetWarriorAutoPvpHanlder(warrior);
+                    var handler = GetWarriorAutoPvpHandler(warrior);
                     handler.target = FindFirstTarget(targetTeam);
                 }
             }
@@ -568,7 +568,7 @@ public class ControllerPvP : MonoBehaviour
         }
     }
 
-    void CheckEnmeyHelperSkill()
+    void CheckEnemyHelperSkill()
     {
         if (tEnemyHelperSkillCheck.IsActive() && tEnemyHelperSkillCheck.ToNextTime())
         {
@@ -705,7 +705,7 @@ public class ControllerPvP : MonoBehaviour
             }
         }
 
-        CheckEnmeyHelperSkill();
+        CheckEnemyHelperSkill();
         // Targets are refreshed every frame, so each side always chases the first living foe by
         // slot order after any switch or death.
         UpdatePvpTargets();
@@ -804,7 +804,7 @@ public class ControllerPvP : MonoBehaviour
         enemyWarriorsInQueue.Sort(0, Mathf.Min(3, enemyWarriorsInQueue.Count), actionValueComparer);
     }
 
-    protected WarriorAutoPvpHandler GetWarriorAutoPvpHanlder(Warrior warrior)
+    protected WarriorAutoPvpHandler GetWarriorAutoPvpHandler(Warrior warrior)
     {
         WarriorAutoPvpHandler handler = warrior.gameObject.GetComponent<WarriorAutoPvpHandler>();
         if (handler == null)

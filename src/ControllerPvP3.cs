@@ -155,11 +155,11 @@ public class ControllerPvP3 : MonoBehaviour
     /// get teams 11 to 13 and enemies get 21 to 23 (11 + nIndex or 21 + nIndex). On the player's
     /// side, slot 0 becomes the active fighter.
     /// </summary>
-    public void Spawn(WarriorCard card, int nIndex, List<Warrior> vecWarrior, Transform spawntransofrm, bool bSelf)
+    public void Spawn(WarriorCard card, int nIndex, List<Warrior> vecWarrior, Transform spawnTransform, bool bSelf)
     {
         if (card == null)
             return;
-        WarriorLoader.LoadWarriorAsync(card, spawntransofrm.position, spawntransofrm.localRotation, delegate(Warrior warrior)
+        WarriorLoader.LoadWarriorAsync(card, spawnTransform.position, spawnTransform.localRotation, delegate(Warrior warrior)
         {
             warrior.BindCombatData(LevelLoader.Instance.CurLevel.GetWarriorCombatData(card, 1f));
             warrior.EnablePassiveSpells();
@@ -277,21 +277,21 @@ public class ControllerPvP3 : MonoBehaviour
             {
                 if (targetTeam[0] != null && !targetTeam[0].isDead)
                 {
-                    var wah = GetWarriorAutoPvpHanlder(sourceTeam[0]);
+                    var wah = GetWarriorAutoPvpHandler(sourceTeam[0]);
                     wah.target = targetTeam[0];
                     var targetTeamValue = targetTeam[0].team;
                     sourceTeam[0].team = GetTargetTeam(targetTeamValue);
                 }
                 else if (targetTeam.Count >= 3 && targetTeam[2] != null && !targetTeam[2].isDead)
                 {
-                    var wah = GetWarriorAutoPvpHanlder(sourceTeam[0]);
+                    var wah = GetWarriorAutoPvpHandler(sourceTeam[0]);
                     wah.target = targetTeam[2];
                     var targetTeamValue = targetTeam[2].team;
                     sourceTeam[0].team = GetTargetTeam(targetTeamValue);
                 }
                 else if (targetTeam.Count >= 2 && targetTeam[1] != null && !targetTeam[1].isDead)
                 {
-                    var wah = GetWarriorAutoPvpHanlder(sourceTeam[0]);
+                    var wah = GetWarriorAutoPvpHandler(sourceTeam[0]);
                     wah.target = targetTeam[1];
                     var targetTeamValue = targetTeam[1].team;
                     sourceTeam[0].team = GetTargetTeam(targetTeamValue);
@@ -302,21 +302,21 @@ public class ControllerPvP3 : MonoBehaviour
             {
                 if (targetTeam.Count >= 2 && targetTeam[1] != null && !targetTeam[1].isDead)
                 {
-                    var wah = GetWarriorAutoPvpHanlder(sourceTeam[1]);
+                    var wah = GetWarriorAutoPvpHandler(sourceTeam[1]);
                     wah.target = targetTeam[1];
                     var targetTeamValue = targetTeam[1].team;
                     sourceTeam[1].team = GetTargetTeam(targetTeamValue);
                 }
                 else if (targetTeam[0] != null && !targetTeam[0].isDead)
                 {
-                    var wah = GetWarriorAutoPvpHanlder(sourceTeam[1]);
+                    var wah = GetWarriorAutoPvpHandler(sourceTeam[1]);
                     wah.target = targetTeam[0];
                     var targetTeamValue = targetTeam[0].team;
                     sourceTeam[1].team = GetTargetTeam(targetTeamValue);
                 }
                 else if (targetTeam.Count >= 3 && targetTeam[2] != null && !targetTeam[2].isDead)
                 {
-                    var wah = GetWarriorAutoPvpHanlder(sourceTeam[1]);
+                    var wah = GetWarriorAutoPvpHandler(sourceTeam[1]);
                     wah.target = targetTeam[2];
                     var targetTeamValue = targetTeam[2].team;
                     sourceTeam[1].team = GetTargetTeam(targetTeamValue);
@@ -327,21 +327,21 @@ public class ControllerPvP3 : MonoBehaviour
             {
                 if (targetTeam.Count >= 3 && targetTeam[2] != null && !targetTeam[2].isDead)
                 {
-                    var wah = GetWarriorAutoPvpHanlder(sourceTeam[2]);
+                    var wah = GetWarriorAutoPvpHandler(sourceTeam[2]);
                     wah.target = targetTeam[2];
                     var targetTeamValue = targetTeam[2].team; 
                     sourceTeam[2].team = GetTargetTeam(targetTeamValue);
                 }
                 else if (targetTeam[0] != null && !targetTeam[0].isDead)
                 {
-                    var wah = GetWarriorAutoPvpHanlder(sourceTeam[2]);
+                    var wah = GetWarriorAutoPvpHandler(sourceTeam[2]);
                     wah.target = targetTeam[0];
                     var targetTeamValue = targetTeam[0].team;
                     sourceTeam[2].team = GetTargetTeam(targetTeamValue);
                 }
                 else if (targetTeam.Count >= 2 && targetTeam[1] != null && !targetTeam[1].isDead)
                 {
-                    var wah = GetWarriorAutoPvpHanlder(sourceTeam[2]);
+                    var wah = GetWarriorAutoPvpHandler(sourceTeam[2]);
                     wah.target = targetTeam[1];
                     var targetTeamValue = targetTeam[1].team;
                     sourceTeam[2].team = GetTargetTeam(targetTeamValue);
@@ -372,7 +372,7 @@ public class ControllerPvP3 : MonoBehaviour
                     {
                         if (warrior != null && !warrior.isDead)
                         {
-                            var wah = GetWarriorAutoPvpHanlder(sourceWarrior);
+                            var wah = GetWarriorAutoPvpHandler(sourceWarrior);
                             wah.target = warrior;
                             var targetTeamValue = warrior.team;
                             sourceWarrior.team = GetTargetTeam(targetTeamValue);
@@ -693,15 +693,15 @@ public class ControllerPvP3 : MonoBehaviour
     /// <summary>
     /// Adds the auto-PvP handler on first use, so every fighter that gets a target has one.
     /// </summary>
-    protected WarriorAutoPvpHandler GetWarriorAutoPvpHanlder(Warrior warrior)
+    protected WarriorAutoPvpHandler GetWarriorAutoPvpHandler(Warrior warrior)
     {
-        var warriorAutoPvpHanlder = warrior.gameObject.GetComponent<WarriorAutoPvpHandler>();
-        if (warriorAutoPvpHanlder == null)
+        var warriorAutoPvpHandler = warrior.gameObject.GetComponent<WarriorAutoPvpHandler>();
+        if (warriorAutoPvpHandler == null)
         {
-            warriorAutoPvpHanlder = warrior.gameObject.AddComponent<WarriorAutoPvpHandler>();
+            warriorAutoPvpHandler = warrior.gameObject.AddComponent<WarriorAutoPvpHandler>();
         }
 
-        return warriorAutoPvpHanlder;
+        return warriorAutoPvpHandler;
     }
     
     /// <summary>

@@ -164,13 +164,13 @@ public class ControllerPvP4 : MonoBehaviour
 	/// A null card returns without filling its reserved slot, so AllReady never passes while that
 	/// slot stays null.
 	/// </summary>
-	public void Spawn(WarriorCard card, int nIndex, List<Warrior> vecWarrior, Transform spawntransofrm, bool bSelf)
+	public void Spawn(WarriorCard card, int nIndex, List<Warrior> vecWarrior, Transform spawnTransform, bool bSelf)
 	{
 		if (card == null)
 		{
 			return;
 		}
-		WarriorLoader.LoadWarriorAsync(card, spawntransofrm.position, spawntransofrm.localRotation, delegate(Warrior warrior)
+		WarriorLoader.LoadWarriorAsync(card, spawnTransform.position, spawnTransform.localRotation, delegate(Warrior warrior)
 		{
 			warrior.BindCombatData(LevelLoader.Instance.CurLevel.GetWarriorCombatData(card, 1f));
 			warrior.EnablePassiveSpells();
@@ -275,10 +275,10 @@ public class ControllerPvP4 : MonoBehaviour
 			{
 				if (!(warrior == null) && !warrior.isDead)
 				{
-					WarriorAutoPvpHandler warriorAutoPvpHanlder = this.GetWarriorAutoPvpHanlder(warrior);
-					if (warriorAutoPvpHanlder.target == null || warriorAutoPvpHanlder.target.isDead)
+					WarriorAutoPvpHandler warriorAutoPvpHandler = this.GetWarriorAutoPvpHandler(warrior);
+					if (warriorAutoPvpHandler.target == null || warriorAutoPvpHandler.target.isDead)
 					{
-						warriorAutoPvpHanlder.target = warrior.FindNearestEnemyWithFilter(150f, (GameUnit u) => true);
+						warriorAutoPvpHandler.target = warrior.FindNearestEnemyWithFilter(150f, (GameUnit u) => true);
 					}
 				}
 			}
@@ -559,7 +559,7 @@ public class ControllerPvP4 : MonoBehaviour
 		this.enemyWarriorsInQueue.Sort(0, Mathf.Min(3, this.enemyWarriorsInQueue.Count), ControllerPvP4.actionValueComparer);
 	}
 
-	protected WarriorAutoPvpHandler GetWarriorAutoPvpHanlder(Warrior warrior)
+	protected WarriorAutoPvpHandler GetWarriorAutoPvpHandler(Warrior warrior)
 	{
 		WarriorAutoPvpHandler warriorAutoPvpHandler = warrior.gameObject.GetComponent<WarriorAutoPvpHandler>();
 		if (warriorAutoPvpHandler == null)
