@@ -100,32 +100,30 @@ public class ControllerPvP3 : MonoBehaviour
         FightMgr.pause = true;
         for (int i = 0; i < selfWarriorsAll.Count; i++)
         {
-            int k = i;
-            // A null placeholder reserves slot k so the async Spawn callback can write into
-            // vecWarrior[k]. AllReady treats null as still loading.
+            // A null placeholder reserves slot i so the async Spawn callback can write into
+            // vecWarrior[i]. AllReady treats null as still loading.
             FightMgr.Instance.listSelfWarriorTeam.Add(null);
-            if (k >= selfSpawnPoints.Length)
+            if (i >= selfSpawnPoints.Length)
             {
-                Spawn(selfWarriorsAll[i], k, FightMgr.Instance.listSelfWarriorTeam, selfSpawnPoints[selfSpawnPoints.Length - 1], true);
+                Spawn(selfWarriorsAll[i], i, FightMgr.Instance.listSelfWarriorTeam, selfSpawnPoints[selfSpawnPoints.Length - 1], true);
             }
             else
             {
-                Spawn(selfWarriorsAll[i], k, FightMgr.Instance.listSelfWarriorTeam, selfSpawnPoints[k], true);
+                Spawn(selfWarriorsAll[i], i, FightMgr.Instance.listSelfWarriorTeam, selfSpawnPoints[i], true);
             }
         }
 
         for (int i = 0; i < enemyWarriorsAll.Count; i++)
         {
-            int k = i;
             enemyWarriors.Add(null);
             enemySwitchTimes.Add(0);
-            if (k >= enemySpawnPoints.Length)
+            if (i >= enemySpawnPoints.Length)
             {
-                Spawn(enemyWarriorsAll[i], k, enemyWarriors, enemySpawnPoints[enemySpawnPoints.Length - 1], false);
+                Spawn(enemyWarriorsAll[i], i, enemyWarriors, enemySpawnPoints[enemySpawnPoints.Length - 1], false);
             }
             else
             {
-                Spawn(enemyWarriorsAll[i], k, enemyWarriors, enemySpawnPoints[k], false);
+                Spawn(enemyWarriorsAll[i], i, enemyWarriors, enemySpawnPoints[i], false);
             }            
         }
 
@@ -137,7 +135,7 @@ public class ControllerPvP3 : MonoBehaviour
         }
 
         //field people/
-         var fieldPeopleEffectInfo = EffectCreator.CreateEffectAt(10000011, Vector3.zero, Vector3.zero);
+         EffectCreator.CreateEffectAt(10000011, Vector3.zero, Vector3.zero);
 
         yield return new WaitForSeconds(startDelay);
 
@@ -422,12 +420,12 @@ public class ControllerPvP3 : MonoBehaviour
     /// dead or is reviving. Null slots are skipped, so a list that is empty or all null counts as
     /// wiped out.
     /// </summary>
-    static Func<List<Warrior>, List<WarriorCard>, bool> bbc;
+    static Func<List<Warrior>, List<WarriorCard>, bool> isTeamWipedOut;
     private void CheckFinish()
     {
-        if (bbc == null)
+        if (isTeamWipedOut == null)
         {
-            bbc = (List<Warrior> slots, List<WarriorCard> warriorQueue) =>
+            isTeamWipedOut = (List<Warrior> slots, List<WarriorCard> warriorQueue) =>
             {
                 var bAllDead = true;
 
@@ -454,14 +452,14 @@ public class ControllerPvP3 : MonoBehaviour
 
         // The self side is checked first, so if both sides are wiped out in the same frame the
         // result is a loss.
-        if (bbc(FightMgr.Instance.listSelfWarriorTeam, selfWarriorsInQueue))
+        if (isTeamWipedOut(FightMgr.Instance.listSelfWarriorTeam, selfWarriorsInQueue))
         {
             finished = true;
             isWinner = false;            
             combatTime = Time.time - startTime;
             return;
         }
-        if (bbc(enemyWarriors,enemyWarriorsInQueue))
+        if (isTeamWipedOut(enemyWarriors,enemyWarriorsInQueue))
         {
             finished = true;
             isWinner = true;            
@@ -602,36 +600,36 @@ public class ControllerPvP3 : MonoBehaviour
     }
 
     /// <summary>
-    /// Sends the result to Lua. szHpPers is filled with card entries and szIDs with hp fractions
-    /// (for example 300 / 1000 gives 0.3), and they are passed in that order. The last argument is
+    /// Sends the result to Lua: szIDs holds card entries and szHpPers hp fractions (for example
+    /// 300 / 1000 gives 0.3), passed in that order, then the same for the enemy. The last argument is
     /// true only when the clock ran out.
     /// </summary>
     public void SetFinishState()
     {
         //SetPvPFinishState, isWin, szIDs, szHpPers, enemyIDs, enemyhpPers, bTimeup
-        var szHpPers = new List<int>();
-        var szIDs = new List<float>();
+        var szIDs = new List<int>();
+        var szHpPers = new List<float>();
         for (int i = 0; i < FightMgr.Instance.listSelfWarriorTeam.Count; i++)
         {
             var szWarrior = FightMgr.Instance.listSelfWarriorTeam[i];
             if (szWarrior != null)
             {
-                szHpPers.Add(szWarrior.warriorCard.entry);
-                szIDs.Add(szWarrior.hp / szWarrior.maxHp);
+                szIDs.Add(szWarrior.warriorCard.entry);
+                szHpPers.Add(szWarrior.hp / szWarrior.maxHp);
             }
         }
-        var enemyHpPers = new List<int>();
-        var enemyIDs = new List<float>();
+        var enemyIDs = new List<int>();
+        var enemyHpPers = new List<float>();
         for (int i = 0; i < enemyWarriors.Count; i++)
         {
             var enemyWarrior = enemyWarriors[i];
             if (enemyWarrior != null)
             {
-                enemyHpPers.Add(enemyWarrior.warriorCard.entry);
-                enemyIDs.Add(enemyWarrior.hp / enemyWarrior.maxHp);
+                enemyIDs.Add(enemyWarrior.warriorCard.entry);
+                enemyHpPers.Add(enemyWarrior.hp / enemyWarrior.maxHp);
             }
         }
-        LuaSystem.Instance().CacheCall("SetPvPFinishState", isWinner, szHpPers.ToArray(), szIDs.ToArray(), enemyHpPers.ToArray(), enemyIDs.ToArray(), leftSecs <= 0f);
+        LuaSystem.Instance().CacheCall("SetPvPFinishState", isWinner, szIDs.ToArray(), szHpPers.ToArray(), enemyIDs.ToArray(), enemyHpPers.ToArray(), leftSecs <= 0f);
     }
 
     /// <summary>
@@ -658,7 +656,7 @@ public class ControllerPvP3 : MonoBehaviour
                         continue;
                     selfWarriorsInQueue.Add(card);
                     selfWarriorsAll.Add(card);
-                    var combatData = LevelLoader.Instance.CurLevel.GetWarriorCombatData(card, 1);
+                    LevelLoader.Instance.CurLevel.GetWarriorCombatData(card, 1);
                 }
             }
         }
@@ -681,7 +679,7 @@ public class ControllerPvP3 : MonoBehaviour
                         continue;
                     enemyWarriorsInQueue.Add(card);
                     enemyWarriorsAll.Add(card);
-                    var combatData = LevelLoader.Instance.CurLevel.GetWarriorCombatData(card, 1);
+                    LevelLoader.Instance.CurLevel.GetWarriorCombatData(card, 1);
                 }
             }
         }
