@@ -111,31 +111,29 @@ public class ControllerPvP4 : MonoBehaviour
 		for (int i = 0; i < this.selfWarriorsAll.Count; i++)
 		{
 			// Slots are reserved with null first so the async loader can write into
-			// vecWarrior[index] in any completion order; with more fighters than spawn points, the
+			// vecWarrior[i] in any completion order; with more fighters than spawn points, the
 			// extras share the last point.
-			int index = i;
 			FightMgr.Instance.listSelfWarriorTeam.Add(null);
-			if (index >= this.selfSpawnPoints.Length)
+			if (i >= this.selfSpawnPoints.Length)
 			{
-				this.Spawn(this.selfWarriorsAll[i], index, FightMgr.Instance.listSelfWarriorTeam, this.selfSpawnPoints[this.selfSpawnPoints.Length - 1], true);
+				this.Spawn(this.selfWarriorsAll[i], i, FightMgr.Instance.listSelfWarriorTeam, this.selfSpawnPoints[this.selfSpawnPoints.Length - 1], true);
 			}
 			else
 			{
-				this.Spawn(this.selfWarriorsAll[i], index, FightMgr.Instance.listSelfWarriorTeam, this.selfSpawnPoints[index], true);
+				this.Spawn(this.selfWarriorsAll[i], i, FightMgr.Instance.listSelfWarriorTeam, this.selfSpawnPoints[i], true);
 			}
 		}
 		for (int j = 0; j < this.enemyWarriorsAll.Count; j++)
 		{
-			int index2 = j;
 			this.enemyWarriors.Add(null);
 			this.enemySwitchTimes.Add(0);
-			if (index2 >= this.enemySpawnPoints.Length)
+			if (j >= this.enemySpawnPoints.Length)
 			{
-				this.Spawn(this.enemyWarriorsAll[j], index2, this.enemyWarriors, this.enemySpawnPoints[this.enemySpawnPoints.Length - 1], false);
+				this.Spawn(this.enemyWarriorsAll[j], j, this.enemyWarriors, this.enemySpawnPoints[this.enemySpawnPoints.Length - 1], false);
 			}
 			else
 			{
-				this.Spawn(this.enemyWarriorsAll[j], index2, this.enemyWarriors, this.enemySpawnPoints[index2], false);
+				this.Spawn(this.enemyWarriorsAll[j], j, this.enemyWarriors, this.enemySpawnPoints[j], false);
 			}
 		}
 		// AllReady only passes once every reserved slot is non-null, so a card that never finishes
@@ -319,19 +317,19 @@ public class ControllerPvP4 : MonoBehaviour
 	{
 		Func<List<Warrior>, List<WarriorCard>, bool> func = delegate(List<Warrior> slots, List<WarriorCard> warriorQueue)
 		{
-			bool flag = true;
+			bool allDead = true;
 			foreach (Warrior warrior in slots)
 			{
 				if (!(warrior == null))
 				{
 					if (!warrior.isDead || warrior.isRevive)
 					{
-						flag = false;
+						allDead = false;
 						break;
 					}
 				}
 			}
-			return flag;
+			return allDead;
 		};
 		// The queue argument is passed but never read; only the spawned fighters decide the
 		// result.
@@ -382,16 +380,16 @@ public class ControllerPvP4 : MonoBehaviour
 
 	private bool AllReady()
 	{
-		foreach (Warrior x in FightMgr.Instance.listSelfWarriorTeam)
+		foreach (Warrior warrior in FightMgr.Instance.listSelfWarriorTeam)
 		{
-			if (x == null)
+			if (warrior == null)
 			{
 				return false;
 			}
 		}
-		foreach (Warrior x2 in this.enemyWarriors)
+		foreach (Warrior warrior in this.enemyWarriors)
 		{
-			if (x2 == null)
+			if (warrior == null)
 			{
 				return false;
 			}
@@ -479,35 +477,35 @@ public class ControllerPvP4 : MonoBehaviour
 	/// </summary>
 	public void SetFinishState()
 	{
-		List<int> list = new List<int>();
-		List<float> list2 = new List<float>();
+		List<int> selfIDs = new List<int>();
+		List<float> selfHpPers = new List<float>();
 		for (int i = 0; i < FightMgr.Instance.listSelfWarriorTeam.Count; i++)
 		{
 			Warrior warrior = FightMgr.Instance.listSelfWarriorTeam[i];
 			if (warrior != null)
 			{
-				list.Add(warrior.warriorCard.entry);
-				list2.Add(warrior.hp / warrior.maxHp);
+				selfIDs.Add(warrior.warriorCard.entry);
+				selfHpPers.Add(warrior.hp / warrior.maxHp);
 			}
 		}
-		List<int> list3 = new List<int>();
-		List<float> list4 = new List<float>();
+		List<int> enemyIDs = new List<int>();
+		List<float> enemyHpPers = new List<float>();
 		for (int i = 0; i < this.enemyWarriors.Count; i++)
 		{
-			Warrior warrior2 = this.enemyWarriors[i];
-			if (warrior2 != null)
+			Warrior enemyWarrior = this.enemyWarriors[i];
+			if (enemyWarrior != null)
 			{
-				list3.Add(warrior2.warriorCard.entry);
-				list4.Add(warrior2.hp / warrior2.maxHp);
+				enemyIDs.Add(enemyWarrior.warriorCard.entry);
+				enemyHpPers.Add(enemyWarrior.hp / enemyWarrior.maxHp);
 			}
 		}
 		LuaSystem.Instance().CacheCall("SetPvPFinishState", new object[]
 		{
 			this.isWinner,
-			list.ToArray(),
-			list2.ToArray(),
-			list3.ToArray(),
-			list4.ToArray(),
+			selfIDs.ToArray(),
+			selfHpPers.ToArray(),
+			enemyIDs.ToArray(),
+			enemyHpPers.ToArray(),
 			this.leftSecs <= 0f
 		});
 	}
@@ -545,13 +543,13 @@ public class ControllerPvP4 : MonoBehaviour
 		{
 			for (int j = 0; j < FightMgr.Instance.listEnemyTeam.Count; j++)
 			{
-				foreach (WarriorCard warriorCard2 in FightMgr.Instance.listEnemyTeam[j].warriors)
+				foreach (WarriorCard warriorCard in FightMgr.Instance.listEnemyTeam[j].warriors)
 				{
-					if (warriorCard2 != null)
+					if (warriorCard != null)
 					{
-						this.enemyWarriorsInQueue.Add(warriorCard2);
-						this.enemyWarriorsAll.Add(warriorCard2);
-						LevelLoader.Instance.CurLevel.GetWarriorCombatData(warriorCard2, 1f);
+						this.enemyWarriorsInQueue.Add(warriorCard);
+						this.enemyWarriorsAll.Add(warriorCard);
+						LevelLoader.Instance.CurLevel.GetWarriorCombatData(warriorCard, 1f);
 					}
 				}
 			}
@@ -575,45 +573,45 @@ public class ControllerPvP4 : MonoBehaviour
 	/// </summary>
 	public bool AnyUnitInTeamHealthBelow(GameUnit unit, float percent)
 	{
-		bool flag = false;
-		bool flag2 = false;
+		bool isBelowPercent = false;
+		bool unitFound = false;
 		foreach (Warrior warrior in FightMgr.Instance.listSelfWarriorTeam)
 		{
 			if (!(warrior == null))
 			{
 				if (unit == warrior)
 				{
-					flag2 = true;
+					unitFound = true;
 				}
 				if (warrior.hp / warrior.maxHp < percent)
 				{
-					flag = true;
+					isBelowPercent = true;
 				}
 			}
 		}
-		if (flag2)
+		if (unitFound)
 		{
-			return flag;
+			return isBelowPercent;
 		}
-		flag = false;
-		flag2 = false;
-		foreach (Warrior warrior2 in this.enemyWarriors)
+		isBelowPercent = false;
+		unitFound = false;
+		foreach (Warrior warrior in this.enemyWarriors)
 		{
-			if (!(warrior2 == null))
+			if (!(warrior == null))
 			{
-				if (unit == warrior2)
+				if (unit == warrior)
 				{
-					flag2 = true;
+					unitFound = true;
 				}
-				if (warrior2.hp / warrior2.maxHp < percent)
+				if (warrior.hp / warrior.maxHp < percent)
 				{
-					flag = true;
+					isBelowPercent = true;
 				}
 			}
 		}
-		if (flag2)
+		if (unitFound)
 		{
-			return flag;
+			return isBelowPercent;
 		}
 		return false;
 	}
