@@ -37,7 +37,7 @@ public class ControllerGuideStage : MonoBehaviour {
 	/// These two flags are never set by the code here.
 	/// </summary>
 	private bool isSecondHeroTrigger = false;
-	private bool isBossEscapeTriiger = false;
+	private bool isBossEscapeTrigger = false;
 	#endregion
 
 	#region Properties
@@ -163,8 +163,7 @@ public class ControllerGuideStage : MonoBehaviour {
 			// A null placeholder is added first so the async load can write its hero into a fixed
 			// index, whatever order the loads finish in.
 			FightMgr.Instance.listSelfWarriorTeam.Add (null);
-			int index = i;
-			Spawn (attendingWarriors [i], FightMgr.Instance.listSelfWarriorTeam, index);
+			Spawn (attendingWarriors [i], FightMgr.Instance.listSelfWarriorTeam, i);
 		}
 
 		var CmpStartTrigger = this.gameObject.GetComponent<TriggerOnLevelStart> ();
@@ -279,7 +278,7 @@ public class ControllerGuideStage : MonoBehaviour {
 		
 		// Offset is a random point on a half circle of radius 1 on the +z side; an angle of pi/2
 		// gives (0, 0, 1).
-		float angle = Random.Range (0f, (float)Mathf.PI);
+		float angle = Random.Range (0f, Mathf.PI);
 		float dist = 1.0f; // spawn nearby
 		Vector3 pos = FightMgr.Instance.activeWarrior != null ? 
 			FightMgr.Instance.activeWarrior.transform.position + new Vector3 (Mathf.Cos (angle) * dist, 0, Mathf.Sin (angle) * dist) 
@@ -361,7 +360,7 @@ public class ControllerGuideStage : MonoBehaviour {
 		if (warriorCard == null || isWarriorSwitching)
 			return false;
 		
-		float angle = Random.Range (0f, (float)Mathf.PI);
+		float angle = Random.Range (0f, Mathf.PI);
 		float dist = 1.0f; // spawn nearby
 		Vector3 pos = FightMgr.Instance.activeWarrior != null ? 
 			FightMgr.Instance.activeWarrior.transform.position + new Vector3 (Mathf.Cos (angle) * dist, 0, Mathf.Sin (angle) * dist) 

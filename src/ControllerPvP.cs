@@ -97,20 +97,18 @@ public class ControllerPvP : MonoBehaviour
 
         for (int i = 0; i < selfWarriorsAll.Count; i++)
         {
-            var t = i;
             // Reserve a null slot before the async load, so the load callback can write to
             // vecWarrior[nIndex] in any completion order. AllReady waits for these nulls to be
             // filled.
             FightMgr.Instance.listSelfWarriorTeam.Add(null);
-            Spawn(selfWarriorsAll[i], t, FightMgr.Instance.listSelfWarriorTeam, selfSpawnPoints[t], true);
+            Spawn(selfWarriorsAll[i], i, FightMgr.Instance.listSelfWarriorTeam, selfSpawnPoints[i], true);
         }
 
         for (int i = 0; i < enemyWarriorsAll.Count; i++)
         {
-            var t = i;
             enemyWarriors.Add(null);
             enemySwitchTimes.Add(0);
-            Spawn(enemyWarriorsAll[i], t, enemyWarriors, enemySpawnPoints[t], false);
+            Spawn(enemyWarriorsAll[i], i, enemyWarriors, enemySpawnPoints[i], false);
         }
 
         // Start only after every async load has filled its slot and the player's first fighter is
