@@ -23,18 +23,18 @@ public static class ControllerUtility
 		{
 			return false;
 		}
-		int num = -1;
+		int activeIndex = -1;
 		for (int i = 0; i < cards.Length; i++)
 		{
 			if (activeWarrior.warriorCard == cards[i])
 			{
-				num = i;
+				activeIndex = i;
 				break;
 			}
 		}
 		// The active fighter's card must be in cards; otherwise there is no starting point for the
 		// wraparound scan.
-		if (num == -1)
+		if (activeIndex == -1)
 		{
 			return false;
 		}
@@ -42,16 +42,16 @@ public static class ControllerUtility
 		{
 			for (int j = 0; j < cards.Length; j++)
 			{
-				int num2 = (num + j + 1) % cards.Length;
-				GameUnitCombatData warriorCombatData = LevelLoader.Instance.CurLevel.GetWarriorCombatData(cards[num2], 1f);
+				int index = (activeIndex + j + 1) % cards.Length;
+				GameUnitCombatData warriorCombatData = LevelLoader.Instance.CurLevel.GetWarriorCombatData(cards[index], 1f);
 				if (warriorCombatData.hp > 0f)
 				{
-					float warriorSwitchCD = ControllerUtility.GetWarriorSwitchCD(cards[num2]);
+					float warriorSwitchCD = ControllerUtility.GetWarriorSwitchCD(cards[index]);
 					if (warriorSwitchCD <= 0f)
 					{
-						if (cards[num2] != activeWarrior.warriorCard)
+						if (cards[index] != activeWarrior.warriorCard)
 						{
-							switchFunc.Invoke(cards[num2]);
+							switchFunc.Invoke(cards[index]);
 							return true;
 						}
 					}
@@ -93,13 +93,13 @@ public static class ControllerUtility
 	{
 		// Cooldown is 10 - 0.004 × cooldown stat, minus the time since lastAttend. For example, a
 		// stat of 500 gives 8 s; 3 s after switching in, 5 s remain. The result is never negative.
-		float num = Time.time - LevelLoader.Instance.CurLevel.GetWarriorCombatData(card, 1f).lastAttend;
+		float sinceAttend = Time.time - LevelLoader.Instance.CurLevel.GetWarriorCombatData(card, 1f).lastAttend;
 		if (card == null || card.finalProperty == null)
 		{
 			return 0f;
 		}
-		float num2 = 10f - 0.004f * card.finalProperty.cooldown;
-		return Mathf.Max(num2 - num, 0f);
+		float switchCD = 10f - 0.004f * card.finalProperty.cooldown;
+		return Mathf.Max(switchCD - sinceAttend, 0f);
 	}
 
 	public static void SetWarriorSwitchCD(WarriorCard card)
@@ -122,7 +122,7 @@ public static class ControllerUtility
 
 	public static void AddRagePointOnEnterNextLevel(Warrior[] warriorsInScene, WarriorCard[] cards)
 	{
-		Dictionary<WarriorCard, int> dictionary = new Dictionary<WarriorCard, int>();
+		Dictionary<WarriorCard, int> rageGains = new Dictionary<WarriorCard, int>();
 		foreach (WarriorCard warriorCard in cards)
 		{
 			if (warriorCard != null)
@@ -134,19 +134,19 @@ public static class ControllerUtility
 					// Rage is held in 0..5. The floating text shows the real gain after clamping,
 					// so a fighter already at the cap gets no text.
 					warriorCombatData.ragePoint = Mathf.Clamp(warriorCombatData.ragePoint + (int)warriorCard.finalProperty.ragePoint, 0, 5);
-					dictionary[warriorCard] = warriorCombatData.ragePoint - ragePoint;
+					rageGains[warriorCard] = warriorCombatData.ragePoint - ragePoint;
 				}
 			}
 		}
 		foreach (Warrior warrior in warriorsInScene)
 		{
-			if (dictionary.ContainsKey(warrior.warriorCard))
+			if (rageGains.ContainsKey(warrior.warriorCard))
 			{
 				HudTarget hudTarget = warrior.hudTarget;
-				float num = dictionary[warrior.warriorCard];
-				if (hudTarget != null && hudTarget.hudPanel != null && num > 0f)
+				int gain = rageGains[warrior.warriorCard];
+				if (hudTarget != null && hudTarget.hudPanel != null && gain > 0)
 				{
-					hudTarget.hudPanel.AddFloatingText("+" + (int)num, 8);
+					hudTarget.hudPanel.AddFloatingText("+" + gain, 8);
 				}
 			}
 		}
@@ -154,7 +154,7 @@ public static class ControllerUtility
 
 	public static void ResumeWarriorHpOnEnterNextLevel(Warrior[] warriorsInScene, WarriorCard[] cards, float resumeCoefficient)
 	{
-		Dictionary<WarriorCard, float> dictionary = new Dictionary<WarriorCard, float>();
+		Dictionary<WarriorCard, float> healed = new Dictionary<WarriorCard, float>();
 		foreach (WarriorCard warriorCard in cards)
 		{
 			if (warriorCard != null)
@@ -167,7 +167,7 @@ public static class ControllerUtility
 					// Fighters at 0 hp are not revived.
 					warriorCombatData.hp += warriorCard.finalProperty.hpRechange * resumeCoefficient;
 					warriorCombatData.hp = Mathf.Clamp(warriorCombatData.hp, 0f, warriorCombatData.maxHp);
-					dictionary[warriorCard] = warriorCombatData.hp - hp;
+					healed[warriorCard] = warriorCombatData.hp - hp;
 				}
 			}
 		}
@@ -175,13 +175,13 @@ public static class ControllerUtility
 		{
 			// The heal effect plays on every fighter in the scene, even ones with nothing healed.
 			warrior.specialEffectTarget.CreateEffect(21703701, string.Empty, null);
-			if (dictionary.ContainsKey(warrior.warriorCard))
+			if (healed.ContainsKey(warrior.warriorCard))
 			{
 				HudTarget hudTarget = warrior.hudTarget;
-				float num = dictionary[warrior.warriorCard];
-				if (hudTarget != null && hudTarget.hudPanel != null && num > 0f)
+				float amount = healed[warrior.warriorCard];
+				if (hudTarget != null && hudTarget.hudPanel != null && amount > 0f)
 				{
-					hudTarget.hudPanel.AddFloatingText("+" + (int)num, 5);
+					hudTarget.hudPanel.AddFloatingText("+" + (int)amount, 5);
 				}
 			}
 		}
@@ -208,20 +208,20 @@ public static class ControllerUtility
 
 	private static void WarriorControlMouseClick(Camera gameCamera, Warrior warrior, ControllerUtility.WarriorControlState state)
 	{
-		Vector3 vector;
-		if (ControllerUtility.WarriorControlRaycast(gameCamera, out vector))
+		Vector3 point;
+		if (ControllerUtility.WarriorControlRaycast(gameCamera, out point))
 		{
-			warrior.GetWarriorController().SetDestPoint(vector, false);
-			EffectCreator.CreateEffectAt(22200101, vector, Vector3.zero, null, null);
+			warrior.GetWarriorController().SetDestPoint(point, false);
+			EffectCreator.CreateEffectAt(22200101, point, Vector3.zero, null, null);
 		}
 	}
 
 	private static void WarriorControlMouseDrag(Camera gameCamera, Warrior warrior, ControllerUtility.WarriorControlState state)
 	{
-		Vector3 vector;
-		if (ControllerUtility.WarriorControlRaycast(gameCamera, out vector))
+		Vector3 point;
+		if (ControllerUtility.WarriorControlRaycast(gameCamera, out point))
 		{
-			warrior.GetWarriorController().SetDestPoint(vector, true);
+			warrior.GetWarriorController().SetDestPoint(point, true);
 			// dragEffectLoading stops duplicate loads while the effect loads asynchronously. If
 			// the drag has ended by the time it arrives, it is destroyed instead of kept.
 			if (state.dragEffectObj == null && !state.dragEffectLoading)
@@ -243,7 +243,7 @@ public static class ControllerUtility
 			}
 			if (state.dragEffectObj != null)
 			{
-				state.dragEffectObj.transform.position = vector;
+				state.dragEffectObj.transform.position = point;
 			}
 		}
 	}
