@@ -133,7 +133,7 @@ public class BowScrollView : MonoBehaviour
             // centre, the more the offset is cut, reaching zero at half the total angle.
             if ((isOutOfTL && wsOffset.x < 0) || (isOutOfBR && wsOffset.x > 0))
             {
-                var xx1 = new Func<double, double> (x =>
+                var dampedAngle = new Func<double, double> (x =>
                 {
                     float total = totalAngle*0.5f;
                     double segm = total/3.0;
@@ -148,10 +148,8 @@ public class BowScrollView : MonoBehaviour
                     return total;
                 });
                 
-                float total1 = totalAngle/2;
-
-                double realX = xx1(Mathf.Abs(__ComputeStretch().z));
-                wsOffset = wsOffset - wsOffset*(float)(realX/total1);
+                double realX = dampedAngle(Mathf.Abs(__ComputeStretch().z));
+                wsOffset = wsOffset - wsOffset*(float)(realX/(totalAngle/2));
             }
         }
 
@@ -405,7 +403,7 @@ public class BowScrollView : MonoBehaviour
         // recycling.
         for (int i = 1; i < itemCount + 1; i++)
         {
-            GameObject goTemp = GameObject.Instantiate(firstItem.gameObject) as GameObject;
+            GameObject goTemp = GameObject.Instantiate(firstItem.gameObject);
             lstItems.Add(goTemp.GetComponent<BowScrollViewItem>());
             goTemp.transform.AttachTo(this.transform, true);
             goTemp.name = i.ToString();

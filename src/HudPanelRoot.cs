@@ -22,7 +22,7 @@ public class HudPanelRoot : MonoBehaviour {
                 return;
             }
 
-            GameObject newObject = GameObject.Instantiate(target) as GameObject;
+            GameObject newObject = GameObject.Instantiate(target);
             HudPanelLogic hudPanel = newObject.GetComponent<HudPanelLogic>();
             if (hudPanel == null) {
                 Debug.LogError("HUD Panel MUST have HudPanelLogic to be attached.");
