@@ -50,7 +50,7 @@ public class ControllerFriendBoss : MonoBehaviour
 	
 	void InitWarriorSlots()
 	{
-		for(int i = 0; i < 3; ++i)
+		for(int i = 0; i < selfWarriors.Length; ++i)
 		{
 			selfWarriors[i] = new WarriorSlot()
 			{

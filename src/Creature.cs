@@ -267,7 +267,7 @@ public class Creature : GameUnit
     /// This is a coroutine version of OnWeakBegin. It waits for the current spell to finish instead
     /// of cutting it off. For elites, the stun animation here also needs isEliteEnablPalsy.
     /// </summary>
-    private IEnumerator WeakBeginCoroute()
+    private IEnumerator WeakBeginCoroutine()
     {
         // wait for AI spell end
         while (curNormalSpells.isProcessing)
@@ -451,7 +451,7 @@ public class Creature : GameUnit
     /// pause callback. Both are skipped while HideBossApearUI is in effect, so that the explicit
     /// hide stays.
     /// </summary>
-    IEnumerator ShowBossEffectConroute(int bossType)
+    IEnumerator ShowBossEffectCoroutine(int bossType)
     {
         float tShowEffect =  TemplateLuaData.GetConstFromLua("BossShowTime");
 
@@ -480,7 +480,7 @@ public class Creature : GameUnit
 
     public void ShowBossEffect(int bossType)
     {
-        StartCoroutine(ShowBossEffectConroute(bossType));
+        StartCoroutine(ShowBossEffectCoroutine(bossType));
     }
 
     bool isHideBossApearUI = false;

@@ -22,7 +22,7 @@ public class QUICKSDKConnector : QuickSDKListener
     public ArrayList orderIds = new ArrayList();
     public bool isDebug = false;
     private CTimer clickTimer = new CTimer();
-    private struct OderId
+    private struct OrderId
     {
         public int retry;
         public string orderId;
