@@ -19,7 +19,7 @@ public static class EffectCreator
                     onFailed();
                 return;
             }
-            GameObject effect = UnityEngine.Object.Instantiate(prefab) as GameObject;
+            GameObject effect = UnityEngine.Object.Instantiate(prefab);
             effect.name = "eff_" + effectId;
             effect.transform.position = position;
             effect.transform.rotation = Quaternion.Euler(eulerAngles);

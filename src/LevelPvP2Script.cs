@@ -44,7 +44,6 @@ public class LevelPvP2Script : LevelScript
                     continue;
                 }
                 int index = warriors.Count;
-                WarriorCard warriorCard = card;
                 Vector3 pos = at.position + new Vector3(2f * index, 0f, 0f);
                 Quaternion rot = at.rotation;
                 // The slot is reserved now so the loads may finish in any order.
@@ -60,7 +59,7 @@ public class LevelPvP2Script : LevelScript
                 loading++;
                 WarriorLoader.LoadWarriorAsync(card, pos, rot, (warrior) =>
                 {
-                    warrior.BindCombatData(LevelLoader.Instance.CurLevel.GetWarriorCombatData(warriorCard));
+                    warrior.BindCombatData(LevelLoader.Instance.CurLevel.GetWarriorCombatData(card));
                     warrior.team = team;
                     warrior.friendlyHpBar = true;
                     warrior.EnablePassiveSpells();
