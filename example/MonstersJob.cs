@@ -103,31 +103,31 @@ public static class MonstersJob
     {
         Host.NewScene();
         JsonData input = Host.Read(file);
-        var s = Setup(input);
+        var units = Setup(input);
         Warrior hero = FightMgr.Instance.activeWarrior;
         WarriorController ctl = hero.GetWarriorController();
         UIScreen battle = UIUtility.GetScreen(ScreenType.SCREEN_BATTLE);
         Host.Print("== monsters (template tables; base defaults where none)");
-        foreach (GameUnit u in s.Values.Where(u => u.gameObject.activeSelf))
+        foreach (GameUnit u in units.Values.Where(u => u.gameObject.activeSelf))
             Stats(u);
-        Host.Print("  icons: Wolf " + ((CreaturePet)s["Wolf"]).icon.path + ", Ogre " + ((FriendBossCreature)s["Ogre"]).icon.path);
+        Host.Print("  icons: Wolf " + ((CreaturePet)units["Wolf"]).icon.path + ", Ogre " + ((FriendBossCreature)units["Ogre"]).icon.path);
 
         Host.Print("== the boss appears");
-        Creature boss = (Creature)s["Warlord"];
+        Creature boss = (Creature)units["Warlord"];
         boss.ShowBossEffect((int)input["bossType"]); // as the level does on the boss's spawn
         for (int i = 0; i < 2; i++, Until(() => battle.visible, 10))
             Say("real {0:0.00}s: battle screen visible {1}, joystick hidden {2}, timeScale {3}", Time.realtimeSinceStartup, battle.visible, KofJoystickEvent.isForceHide, Time.timeScale);
 
         Host.Print("== weapons onto the elite's bind points");
-        GameObject avatar = s["Captain"].transform.Find("Avatar").gameObject;
-        ((Creature)s["Captain"]).LoadWeaponForAvatar(avatar); // as the loader does once the avatar is in
+        GameObject avatar = units["Captain"].transform.Find("Avatar").gameObject;
+        ((Creature)units["Captain"]).LoadWeaponForAvatar(avatar); // as the loader does once the avatar is in
         Engine.Run(3);
         foreach (string bind in new[] { "weapon_R", "weapon_L" })
             Say("{0} holds {1}", bind, avatar.transform.FindRecursively(bind).GetChild(0).name);
 
         Host.Print("== the hero kills the grunt; its dead spell is cast at the active warrior");
         float hp0 = hero.hp;
-        ctl.target = s["Grunt"];
+        ctl.target = units["Grunt"];
         Until(() => hero.hp < hp0, 10);
         Say("hero hp {0} -> {1}", hp0, hero.hp);
 
@@ -154,7 +154,7 @@ public static class MonstersJob
         }
         Say("weak {0}, animation {1}, stunned while standing up {2}, message shown {3}", boss.isWeak, boss.animator.currentState, boss.stun, UIUtility.IsPanelShown(VoiceoverLablePanel.PanelName));
 
-        foreach (GameUnit bomb in new[] { s["BombA"], s["BombB"] })
+        foreach (GameUnit bomb in new[] { units["BombA"], units["BombB"] })
         {
             string name = bomb.name;
             Host.Print("== " + name + (bomb.triggerRadius > 0 ? ": the hero walks into its trigger" : ": the hero hits its shield"));
@@ -169,7 +169,7 @@ public static class MonstersJob
         }
 
         Host.Print("== the charged creature's wave spawns");
-        GameUnit charger = s["Charger"];
+        GameUnit charger = units["Charger"];
         charger.gameObject.SetActive(true);
         Engine.Step();
         Say("spawned, delayTime {0}", ((CreatureCharged)charger).delayTime);
@@ -180,19 +180,19 @@ public static class MonstersJob
         Gone(charger, "Charger");
 
         Host.Print("== damage objects");
-        DamageObject barricade = (DamageObject)s["Barricade"];
+        DamageObject barricade = (DamageObject)units["Barricade"];
         barricade.onDestroy = () => Say("Barricade dead: onDestroy");
         ctl.target = barricade;
         Until(() => barricade.destroyed, 10);
         Until(() => barricade == null, 10);
         Say("Barricade removed");
-        DamageObject banner = (DamageObject)s["Banner"];
+        DamageObject banner = (DamageObject)units["Banner"];
         ctl.target = banner;
         Until(() => banner.lastGetDmgFrom != null, 10);
         Say("Banner hit by {0}: dead {1}, hp {2}", banner.lastGetDmgFrom.name, banner.isDead, banner.hp);
 
         Host.Print("== the exp-stage creature rolls a drop once per band of lost hp");
-        ExpStageCreature piggy = (ExpStageCreature)s["Piggy"];
+        ExpStageCreature piggy = (ExpStageCreature)units["Piggy"];
         Host.Print("  bands of " + piggy.maxHp * piggy.HpDamagePercent / 100 + " hp, drop rate " + piggy.DropRate + "%");
         ctl.target = piggy;
         Until(() => piggy.isDead, 20);

@@ -40,7 +40,7 @@ public class PlatformTests
     {
         var data = new byte[9];
         PlatformUtils.GetPKBytes(ref data, "abc");
-        // As the first commit has it: after each pass over the key, s[0] is used twice (period length + 1).
+        // As PlatformUtils has it: after each pass over the key, s[0] is used twice (period length + 1).
         Assert.Equal("abcaabcaa", new string(data.Select(b => (char)b).ToArray()));
         PlatformUtils.GetPKBytes(ref data, "abc");
         Assert.All(data, b => Assert.Equal(0, b));

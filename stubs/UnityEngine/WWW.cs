@@ -39,10 +39,10 @@ public class WWW : IDisposable
         if (!Uri.TryCreate(url, UriKind.Absolute, out uri) || !hostOverrides.TryGetValue(uri.Host, out to))
             return url;
         var b = new UriBuilder(uri);
-        string[] hp = to.Split(':');
-        b.Host = hp[0];
-        if (hp.Length > 1)
-            b.Port = int.Parse(hp[1]);
+        string[] hostPort = to.Split(':');
+        b.Host = hostPort[0];
+        if (hostPort.Length > 1)
+            b.Port = int.Parse(hostPort[1]);
         return b.Uri.ToString();
     }
 
